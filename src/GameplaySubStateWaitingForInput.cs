@@ -1,0 +1,6 @@
+/// <summary>
+/// Idle sub-state with no behaviour of its own.
+/// </summary>
+public class GameplaySubStateWaitingForInput : State 
+{
+}
