@@ -124,6 +124,7 @@ public class AudioManager : MonoBehaviour
     void Start()
     {
         // Subscribing in Start means every Awake in the scene has already run.
+        GameplayManager.Instance.OnSessionStart.AddListener(OnSessionStart);
         GameplayManager.Instance.OnGameStart.AddListener(OnGameStart);
         GameplayManager.Instance.OnGameOver.AddListener(OnGameOver);
         GameplayManager.Instance.OnGameWon.AddListener(OnGameWon);
@@ -245,6 +246,11 @@ public class AudioManager : MonoBehaviour
     void OnReportDifferenceAchieved()
     {
         PlayAudioSFXData(SFXDifferenceProgress);
+    }
+
+    void OnSessionStart()
+    {
+        PlayAudioSFXData(SFXSessionStart);
     }
 
     void OnGameStart(int levelIndex)

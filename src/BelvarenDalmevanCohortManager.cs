@@ -19,6 +19,8 @@ public class BelvarenDalmevanCohortManager : MonoBehaviour
 
     public int OverrideCohortIndexValue;
 
+    public List<SetupableDataPerCohort> SetupableDataPerCohortList = new List<SetupableDataPerCohort>();
+
     public static BelvarenDalmevanCohortManager Instance
     {
         get
@@ -93,7 +95,31 @@ public class BelvarenDalmevanCohortManager : MonoBehaviour
 
         Debug.LogWarning("EXO - BelvarenDalmevanCohortManager - Cohort Index = " + CohortIndex);
 
+        GameplayManager.Instance.OnObstacleSetup.AddListener(SetupObstacles);
+        GameplayManager.Instance.OnObstacleClear.AddListener(ClearObstacles);
+
         // Raised only after CohortIndex is set, so listeners can read FinalCohortIndex.
         OnCohortIndexSet.Invoke();
+    }
+
+    /// <summary>
+    /// Sets up the behaviours of the player's cohort for the level.
+    /// </summary>
+    private void SetupObstacles(int levelIndex)
+    {
+        var behaviours = SetupableDataPerCohortList[FinalCohortIndex].SetupableBehaviourList;
+        for (int i = 0; i < behaviours.Count; i++)
+        {
+            behaviours[i].SetupForLevelIndex(levelIndex);
+        }
+    }
+
+    private void ClearObstacles()
+    {
+        var behaviours = SetupableDataPerCohortList[FinalCohortIndex].SetupableBehaviourList;
+        for (int i = 0; i < behaviours.Count; i++)
+        {
+            behaviours[i].Clear();
+        }
     }
 }

@@ -1,6 +1,4 @@
 using System;
-using Awaken;
-using Awaken.Services;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

@@ -126,6 +126,9 @@ public class FloatingText : MonoBehaviour
 		if (ShouldOverrideEndPosition)
 		{
 			RectTransform.position = Vector3.Lerp(startPosition, endPosition, PositionCurve.Evaluate(1f));
+			// A score text has reached the score display, which counts up one step.
+			ScoreManager.Instance.ChangeDisplayCount(false);
+			ScoreManager.Instance.RefreshScoreSingleUpdate();
 		}
 		else
 		{

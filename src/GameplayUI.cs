@@ -237,6 +237,8 @@ public class GameplayUI : MonoBehaviour
 
     void OnScoreAdded(int scoreAmount, Vector2 pos)
     {
+        // The score display counts up once this text reaches it.
+        ScoreManager.Instance.ChangeDisplayCount(true);
         SpawnFloatingText("+" + scoreAmount.ToString(), FloatingTextScreenMiddleRoot, ScoreFloatingTextWordPrefab, pos);
     }
 

@@ -129,6 +129,65 @@ public class GenerateArcModel : MonoBehaviour
         CopyMeshToCollider();
     }
 
+    /// <summary>
+    /// Builds the arc's mesh from GetArc3DVertices: quads for the inner, outer, bottom and top
+    /// faces between neighbouring points, each face on its own copy of the rings, plus the two end
+    /// faces. The mesh goes to the filter and then to the collider.
+    /// </summary>
+    public void Generate()
+    {
+        List<Vector3> vertices = GetArc3DVertices(YStart, YEnd, StartAngle, EndAngle, Vector3.zero, InnerRadius, OuterRadius, AngleDegreesPerPoint);
+        // Eight blocks of equal length: inner bottom, outer bottom, inner top, outer top, each twice.
+        int pointCount = vertices.Count / 8;
+        List<int> triangles = new List<int>();
+
+        for (int i = 0; i < pointCount - 1; i++)
+        {
+            AddQuad(triangles, pointCount, 0, 4, i);
+            AddQuad(triangles, pointCount, 6, 2, i);
+            AddQuad(triangles, pointCount, 3, 1, i);
+            AddQuad(triangles, pointCount, 5, 7, i);
+        }
+
+        if (pointCount > 1)
+        {
+            int last = pointCount - 1;
+            AddTriangles(triangles, 1 * pointCount, 3 * pointCount, 7 * pointCount, 5 * pointCount);
+            AddTriangles(triangles, 1 * pointCount + last, 5 * pointCount + last, 7 * pointCount + last, 3 * pointCount + last);
+        }
+
+        Mesh mesh = new Mesh();
+        mesh.name = "GeneratedArc";
+        mesh.vertices = vertices.ToArray();
+        mesh.triangles = triangles.ToArray();
+        mesh.RecalculateNormals();
+        mesh.RecalculateBounds();
+
+        MeshFilter.sharedMesh = mesh;
+        CopyMeshToCollider();
+    }
+
+    /// <summary>
+    /// The quad between point i and i + 1 of two blocks, e.g. the inner face joins the inner bottom
+    /// and inner top rings.
+    /// </summary>
+    static void AddQuad(List<int> triangles, int pointCount, int blockA, int blockB, int i)
+    {
+        int a = blockA * pointCount + i;
+        int b = blockB * pointCount + i;
+        AddTriangles(triangles, a, b, b + 1, a + 1);
+    }
+
+    static void AddTriangles(List<int> triangles, int a, int b, int c, int d)
+    {
+        triangles.Add(a);
+        triangles.Add(b);
+        triangles.Add(c);
+        triangles.Add(a);
+        triangles.Add(c);
+        triangles.Add(d);
+    }
+
     public void CopyMeshToCollider()
     {
         // Copying needs a filter, a mesh and a collider; if any is missing the collider keeps its

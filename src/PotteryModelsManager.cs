@@ -14,12 +14,6 @@ public class PotteryModelsManager : ScriptableObject
 
      public List< PotteryModelData> PotteryModels;
 
-    [Serializable]
-    public class PotteryModelData
-    {
-        public Vector3[] RingVertices;
-    }
-
      public static PotteryModelsManager Instance
      {
           get

@@ -73,10 +73,10 @@ public class StateMachine : MonoBehaviour {
     /// <summary>
     /// Requires Unique States names!
     /// </summary>
-    public State GetState<T>() {
+    public T GetState<T>() where T : State {
         for (int i = 0; i < States.Count; i++) {
             if (States[i].GetType() == typeof(T)) {
-                return States[i];
+                return (T)States[i];
             }
         }
 

@@ -25,6 +25,7 @@ public class TapPositionTracker : MonoBehaviour {
     // Use this for initialization
     void Start() {
         GameplayManager.Instance.ModifyingMeshController.OnTapDown.AddListener(OnTapDown);
+        LoadToCurrentDifference();
         // Only level indices 0 to 14 are tracked.
         _maxLevelIndexToTrack = 15;
     }

@@ -28,6 +28,8 @@ public class VibrationManager : MonoBehaviour {
 		GameplayManager.Instance.OnGameOver.AddListener(OnGameOver);
 		GameplayManager.Instance.OnGameWonExtra.AddListener(OnGameWonExtra);
 		GameplayManager.Instance.OnLivesChanged.AddListener(OnLivesChanged);
+		GameplayManager.Instance.OnClayDeformationStart.AddListener(OnClayDeformationStart);
+		GameplayManager.Instance.OnClayDeformationEnd.AddListener(OnClayDeformationEnd);
 	}
 
 	public void VibrateWarning() {

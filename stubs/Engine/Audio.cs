@@ -1,0 +1,39 @@
+// Plain stand-in for Unity's AudioClip and AudioSource: no sound, only state and a log line per playback call.
+using System.Globalization;
+
+namespace UnityEngine
+{
+    public sealed class AudioClip : Object
+    {
+        public float length { get; private set; }
+        public int samples { get; private set; }
+        public int channels { get; private set; }
+        public int frequency { get; private set; }
+
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+            => new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+    }
+
+    public class AudioSource : Behaviour
+    {
+        float _volume = 1f;
+        bool _playing, _paused;
+
+        public AudioClip clip;
+        public float pitch = 1f;
+        public bool loop;
+        public bool mute;
+        public float time;
+        public float volume { get => _volume; set => _volume = Mathf.Clamp01(value); }
+        public bool isPlaying => _playing;
+
+        void Log(string what, AudioClip c, float vol) =>
+            Debug.Log("Audio " + name + ": " + what + " " + (c == null ? "null" : c.name) + " vol " + vol.ToString("F2", CultureInfo.InvariantCulture));
+
+        public void Play() { _playing = true; _paused = false; time = 0f; Log("Play", clip, _volume); }
+        public void Stop() { _playing = false; _paused = false; time = 0f; Log("Stop", clip, _volume); }
+        public void Pause() { if (_playing) { _playing = false; _paused = true; } Log("Pause", clip, _volume); }
+        public void UnPause() { if (_paused) { _playing = true; _paused = false; } Log("UnPause", clip, _volume); }
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) => Log("PlayOneShot", clip, _volume * volumeScale);
+    }
+}

@@ -1,0 +1,19 @@
+// Plain stand-in for TextMesh Pro (TMPro): text components that only keep their text, font asset
+// and font material.
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public class TMP_FontAsset : ScriptableObject { }
+
+    public abstract class TMP_Text : Graphic
+    {
+        string _text = "";
+        public string text { get => _text; set => _text = value ?? ""; }
+        public TMP_FontAsset font { get; set; }
+        public Material fontSharedMaterial { get; set; }
+    }
+
+    public class TextMeshProUGUI : TMP_Text { }
+}
