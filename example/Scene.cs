@@ -409,7 +409,9 @@ public partial class Scene
         Button("GameOverMenuButton", gameOverPanel, gameOver.ResetAndGoToMenu);
 
         BuildServices(managers, gameOverPanel);
-        BuildExtras(managers);
+        BuildObstacles(managers);
+        BuildPresentation(managers);
+        BuildDeveloperTools(managers);
 
         // The logic starts last, once every manager it reaches is in place.
         GameLogic = logicGo.AddComponent<GameLogic>();
@@ -446,5 +448,7 @@ public partial class Scene
     }
 
     partial void BuildServices(Transform managers, Transform gameOverPanel);
-    partial void BuildExtras(Transform managers);
+    partial void BuildObstacles(Transform managers);
+    partial void BuildPresentation(Transform managers);
+    partial void BuildDeveloperTools(Transform managers);
 }

@@ -346,8 +346,9 @@ namespace UnityEngine
         /// <summary>Clears the world: every object, coroutine, invoke and the clock.</summary>
         public static void Reset()
         {
+            foreach (var go in AllObjects) { go._destroyed = true; foreach (var c in go._components) c._destroyed = true; }
             AllObjects.Clear(); AllComponents.Clear(); Coroutines.Clear(); Invokes.Clear(); PendingDestroys.Clear();
-            _suspended = 0; _fixedAccumulator = 0f; BeforeUpdate = null;
+            _suspended = 0; _fixedAccumulator = 0f; BeforeUpdate = null; Application.QuitRequested = false;
             Time.time = Time.unscaledTime = Time.unscaledDeltaTime = 0f; Time.frameCount = 0; Time.timeScale = 1f;
         }
 
@@ -747,7 +748,7 @@ namespace UnityEngine
         public static string version = "1.0";
         public static string identifier = "com.example.pottery";
         public static RuntimePlatform platform = RuntimePlatform.Android;
-        public static bool QuitRequested { get; private set; }
+        public static bool QuitRequested { get; internal set; }
         public static void Quit() { QuitRequested = true; Debug.Log("Application.Quit"); }
     }
 

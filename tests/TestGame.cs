@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// The game as the player starts it: a fresh prefs file, the scene loaded, the host fed commands.
+/// Collects the log and the host's output so tests can read what a player would see.
+/// </summary>
+public sealed class TestGame : IDisposable
+{
+    public readonly Scene Scene;
+    public readonly Host Host;
+    public readonly List<string> Log = new List<string>();
+    public readonly List<string> Errors = new List<string>();
+    readonly StringWriter _output = new StringWriter();
+    readonly string _prefs;
+
+    public TestGame(string prefsJson = null)
+    {
+        _prefs = Path.Combine(Path.GetTempPath(), "pottery-test-" + Guid.NewGuid() + ".json");
+        if (prefsJson != null) File.WriteAllText(_prefs, prefsJson);
+        Environment.SetEnvironmentVariable("POTTERY_PREFS", _prefs);
+        Application.logMessageReceived += OnLog;
+        Scene = Scene.Load();
+        Host = new Host(Scene, _output);
+    }
+
+    void OnLog(string text, string stack, LogType type)
+    {
+        Log.Add(text);
+        // The English file holds one duplicate and one invalid line on purpose; their errors are expected.
+        bool planted = text.StartsWith("Warning line in file") || text.StartsWith("Invalid line in file");
+        if ((type == LogType.Error || type == LogType.Exception) && !planted) Errors.Add(text);
+    }
+
+    /// <summary>Runs host commands, one a line, and returns what they printed.</summary>
+    public string Run(params string[] commands)
+    {
+        var start = _output.GetStringBuilder().Length;
+        foreach (var command in commands) Host.Run(command);
+        return _output.ToString().Substring(start);
+    }
+
+    /// <summary>Plays from the menu into the first frames of a level.</summary>
+    public void StartLevel() => Run("frames 2", "click PlayButton", "frames 3");
+
+    /// <summary>Carves the whole height of the clay at screen x, moving `step` pixels a frame, then releases.</summary>
+    public void CarveAll(int x = 700, int step = 10)
+    {
+        Run($"press {x} 330");
+        for (int y = 330; y <= 1610; y += step) Run($"move {x} {y}");
+        Run("release", "frames 60");
+    }
+
+    /// <summary>Prefs of a player who has finished the tutorial and every tutorial step.</summary>
+    public const string TutorialDone = "{\"PPKey_DidPlayTutorial\":{\"type\":\"int\",\"value\":1}," +
+        "\"TutorialStep1\":{\"type\":\"int\",\"value\":1},\"TutorialStep3\":{\"type\":\"int\",\"value\":1}," +
+        "\"TutorialStep4\":{\"type\":\"int\",\"value\":1},\"TutorialStep5\":{\"type\":\"int\",\"value\":1}}";
+
+    public void Dispose()
+    {
+        Application.logMessageReceived -= OnLog;
+        Environment.SetEnvironmentVariable("POTTERY_PREFS", null);
+        File.Delete(_prefs);
+    }
+}
