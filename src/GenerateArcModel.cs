@@ -141,19 +141,21 @@ public class GenerateArcModel : MonoBehaviour
         int pointCount = vertices.Count / 8;
         List<int> triangles = new List<int>();
 
+        // Each quad lists its corners clockwise as seen from outside the arc, so the normals face
+        // out (towards the axis for the inner face).
         for (int i = 0; i < pointCount - 1; i++)
         {
-            AddQuad(triangles, pointCount, 0, 4, i);
-            AddQuad(triangles, pointCount, 6, 2, i);
-            AddQuad(triangles, pointCount, 3, 1, i);
-            AddQuad(triangles, pointCount, 5, 7, i);
+            AddQuad(triangles, pointCount, 4, 0, i);
+            AddQuad(triangles, pointCount, 2, 6, i);
+            AddQuad(triangles, pointCount, 1, 3, i);
+            AddQuad(triangles, pointCount, 7, 5, i);
         }
 
         if (pointCount > 1)
         {
             int last = pointCount - 1;
-            AddTriangles(triangles, 1 * pointCount, 3 * pointCount, 7 * pointCount, 5 * pointCount);
-            AddTriangles(triangles, 1 * pointCount + last, 5 * pointCount + last, 7 * pointCount + last, 3 * pointCount + last);
+            AddTriangles(triangles, 1 * pointCount, 5 * pointCount, 7 * pointCount, 3 * pointCount);
+            AddTriangles(triangles, 1 * pointCount + last, 3 * pointCount + last, 7 * pointCount + last, 5 * pointCount + last);
         }
 
         Mesh mesh = new Mesh();
