@@ -105,12 +105,22 @@ public class Host
         string sub = logic.CurrentState == gameplay ? " / " + gameplay.MySubStateMachine.CurrentState?.GetType().Name : "";
         _out.WriteLine($"state {logic.CurrentState?.GetType().Name}{sub} | level index {gm.CurrentLevelIndex} | lives {gm.CurrentLives} | " +
                        $"score {score.CurrentScore} (display {score.DisplayScore}, high {score.MaxScore}) | progress {Scene.Find("Progress").GetComponent<Slider>().value:0.00}");
-        foreach (var go in Engine.AllObjects.Where(g => g.activeInHierarchy))
+        foreach (var go in Engine.AllObjects.Where(g => g.activeInHierarchy && !UnderHiddenCanvas(g.transform)))
         {
             foreach (var text in go.GetComponents<Text>().Where(t => t.enabled && t.text != ""))
                 _out.WriteLine($"  {go.name}: {text.text.Replace("\n", " / ")}");
             foreach (var text in go.GetComponents<TMPro.TMP_Text>().Where(t => t.enabled && t.text != ""))
                 _out.WriteLine($"  {go.name}: {text.text.Replace("\n", " / ")}");
         }
+        foreach (var arc in Engine.AllObjects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<GenerateArcModel>()).Where(a => a != null))
+            _out.WriteLine($"  arc: height {arc.transform.position.y:0.00}, {arc.EndAngle - arc.StartAngle:0} degrees, at {arc.transform.eulerAngles.y:0} degrees, spin {arc.GetComponent<ObjectRotatorPhysics>().RotationSpeed.y:0} degrees/s");
+    }
+
+    /// <summary>A disabled canvas hides everything under it.</summary>
+    static bool UnderHiddenCanvas(Transform t)
+    {
+        for (; t != null; t = t.parent)
+            if (t.GetComponent<Canvas>() is Canvas canvas && !canvas.enabled) return true;
+        return false;
     }
 }

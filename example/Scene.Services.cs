@@ -42,8 +42,7 @@ public partial class Scene
         belvarenAds.RewardVideoButton = Button("SecondChanceButton", belvarenAds.RewardVideoButtonRoot.transform, belvarenAds.ShowRewardVideo);
         Button("GameOverContinueButton", gameOverPanel, belvarenAds.SetShowInterstitialAndGoToPostOver);
 
-        var cohorts = Add<BelvarenDalmevanCohortManager>("BelvarenDalmevanCohortManager", managers);
-        cohorts.SetupableDataPerCohortList.Add(new SetupableDataPerCohort());
+        Add<BelvarenDalmevanCohortManager>("BelvarenDalmevanCohortManager", managers);
 
         var analytics = Add<GameAnalyticsBridge>("GameAnalyticsBridge", managers);
         Add<PotteryToGameAnalyticsBridge>("PotteryToGameAnalyticsBridge", managers).GameAnalyticsBridge = analytics;

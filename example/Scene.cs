@@ -175,11 +175,12 @@ public partial class Scene
         Screen.height = 1920;
 
         var cameraRoot = Go("CameraRoot", null);
-        cameraRoot.transform.position = new Vector3(0f, 2f, -10f);
+        cameraRoot.transform.position = new Vector3(0f, 0f, -10f);
         Camera = Add<Camera>("Main Camera", cameraRoot.transform);
+        Camera.transform.localPosition = new Vector3(0f, 2f, 0f);
         Camera.tag = "MainCamera";
         Camera.orthographic = true;
-        Camera.orthographicSize = 3f;
+        Camera.orthographicSize = 4f;
 
         Canvas = Add<Canvas>("Canvas", null).transform;
         var managers = Go("Managers", null).transform;

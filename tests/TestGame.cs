@@ -45,11 +45,12 @@ public sealed class TestGame : IDisposable
     /// <summary>Plays from the menu into the first frames of a level.</summary>
     public void StartLevel() => Run("frames 2", "click PlayButton", "frames 3");
 
-    /// <summary>Carves the whole height of the clay at screen x, moving `step` pixels a frame, then releases.</summary>
-    public void CarveAll(int x = 700, int step = 10)
+    /// <summary>Carves the whole height of the clay deep at screen x, up and down `step` pixels a frame, then releases: every ring inflates back just inside its target.</summary>
+    public void CarveAll(int x = 600, int step = 5)
     {
-        Run($"press {x} 330");
-        for (int y = 330; y <= 1610; y += step) Run($"move {x} {y}");
+        Run($"press {x} 470");
+        for (int y = 470; y <= 1450; y += step) Run($"move {x} {y}");
+        for (int y = 1450; y >= 470; y -= step) Run($"move {x} {y}");
         Run("release", "frames 60");
     }
 

@@ -350,6 +350,7 @@ namespace UnityEngine
             AllObjects.Clear(); AllComponents.Clear(); Coroutines.Clear(); Invokes.Clear(); PendingDestroys.Clear();
             _suspended = 0; _fixedAccumulator = 0f; BeforeUpdate = null; Application.QuitRequested = false;
             Time.time = Time.unscaledTime = Time.unscaledDeltaTime = 0f; Time.frameCount = 0; Time.timeScale = 1f;
+            Random.InitState(0);
         }
 
         /// <summary>While a scene loads, components wait for EndSceneLoad before Awake/OnEnable, as a loaded scene does.</summary>

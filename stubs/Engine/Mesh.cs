@@ -131,19 +131,46 @@ namespace UnityEngine
     {
         public Mesh sharedMesh;
 
+        Vector3[] _cachedLocal, _world, _centres;
+        float[] _reach;
+        Vector3 _cachedPosition, _cachedScale;
+        Quaternion _cachedRotation;
+
+        // World-space vertices and each triangle's bounding sphere, rebuilt when the mesh or the transform changes.
+        void Prepare(Vector3[] local, int[] tris)
+        {
+            var tr = transform;
+            if (ReferenceEquals(local, _cachedLocal) && _cachedPosition == tr.position && _cachedRotation == tr.rotation && _cachedScale == tr.lossyScale
+                && _centres.Length == tris.Length / 3) return;
+            _cachedLocal = local; _cachedPosition = tr.position; _cachedRotation = tr.rotation; _cachedScale = tr.lossyScale;
+            _world = new Vector3[local.Length];
+            for (int i = 0; i < local.Length; i++) _world[i] = tr.TransformPoint(local[i]);
+            _centres = new Vector3[tris.Length / 3];
+            _reach = new float[tris.Length / 3];
+            for (int i = 0; i + 2 < tris.Length; i += 3)
+            {
+                Vector3 a = _world[tris[i]], b = _world[tris[i + 1]], c = _world[tris[i + 2]], centre = (a + b + c) / 3f;
+                _centres[i / 3] = centre;
+                _reach[i / 3] = Mathf.Sqrt(Mathf.Max((a - centre).sqrMagnitude, Mathf.Max((b - centre).sqrMagnitude, (c - centre).sqrMagnitude)));
+            }
+        }
+
         // Sweeps a sphere (radius 0 = plain ray) against every triangle of the current mesh in world space.
         internal override bool Cast(Ray ray, float radius, float maxDistance, ref RaycastHit hit)
         {
             if (sharedMesh == null) return false;
-            var local = sharedMesh.VerticesRef;
             var tris = sharedMesh.TrianglesRef;
-            var tr = transform;
-            var world = new Vector3[local.Length];
-            for (int i = 0; i < local.Length; i++) world[i] = tr.TransformPoint(local[i]);
+            Prepare(sharedMesh.VerticesRef, tris);
+            var world = _world;
             bool found = false;
             float best = maxDistance;
             for (int i = 0; i + 2 < tris.Length; i += 3)
             {
+                // Skips triangles whose bounding sphere lies farther than the radius from the ray.
+                float reach = _reach[i / 3] + radius;
+                var w = _centres[i / 3] - ray.origin;
+                float along = Vector3.Dot(w, ray.direction);
+                if (along < -reach || along > best + reach || w.sqrMagnitude - along * along > reach * reach) continue;
                 if (Physics.SweepTriangle(ray.origin, ray.direction, radius, world[tris[i]], world[tris[i + 1]], world[tris[i + 2]],
                         best, out float t, out Vector3 point, out Vector3 normal))
                 {
