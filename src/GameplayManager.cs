@@ -394,6 +394,8 @@ public class GameplayManager : MonoBehaviour
         _didWin = isNextlevel;
         RootObjectToActivate.SetActive(true);
 
+        ModifyingMeshController.OnClayDeformStart.RemoveListener(OnDeformStart);
+        ModifyingMeshController.OnClayDeformEnd.RemoveListener(OnDeformEnd);
         ModifyingMeshController.OnClayDeformStart.AddListener(OnDeformStart);
         ModifyingMeshController.OnClayDeformEnd.AddListener(OnDeformEnd);
         ReferenceCylinderMeshDeform.gameObject.SetActive(true);

@@ -1,4 +1,5 @@
-// Plain stand-in for Unity's AudioClip and AudioSource: no sound, only state and a log line per playback call.
+// Plain stand-in for Unity's AudioClip and AudioSource: no sound, only state and a log line per playback call
+// and pitch change.
 using System.Globalization;
 
 namespace UnityEngine
@@ -20,7 +21,8 @@ namespace UnityEngine
         bool _playing, _paused;
 
         public AudioClip clip;
-        public float pitch = 1f;
+        float _pitch = 1f;
+        public float pitch { get => _pitch; set { if (_pitch == value) return; _pitch = value; Debug.Log("Audio " + name + ": pitch " + value.ToString("F3", CultureInfo.InvariantCulture)); } }
         public bool loop;
         public bool mute;
         public float time;

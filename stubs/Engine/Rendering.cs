@@ -298,7 +298,7 @@ namespace UnityEngine
         {
             readonly ParticleSystem _ps;
             internal MainModule(ParticleSystem ps) { _ps = ps; }
-            public MinMaxGradient startColor { get => _ps._startColor; set => _ps._startColor = value; }
+            public MinMaxGradient startColor { get => _ps._startColor; set { _ps._startColor = value; Debug.Log("ParticleSystem " + _ps.name + ": startColor " + value.color); } }
         }
 
         MinMaxGradient _startColor = new MinMaxGradient(Color.white);

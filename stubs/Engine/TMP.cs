@@ -1,5 +1,5 @@
 // Plain stand-in for TextMesh Pro (TMPro): text components that only keep their text, font asset
-// and font material.
+// and font material, and log each font set.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -11,7 +11,8 @@ namespace TMPro
     {
         string _text = "";
         public string text { get => _text; set => _text = value ?? ""; }
-        public TMP_FontAsset font { get; set; }
+        TMP_FontAsset _font;
+        public TMP_FontAsset font { get => _font; set { _font = value; Debug.Log("TMP " + name + ": font " + (value == null ? "null" : value.name)); } }
         public Material fontSharedMaterial { get; set; }
     }
 

@@ -1,5 +1,5 @@
 // Plain stand-in for Unity's UI: UnityEngine.UI graphics and controls (values and events work for
-// real, nothing is drawn) plus Canvas and CanvasGroup.
+// real, nothing is drawn; an image logs each sprite set) plus Canvas and CanvasGroup.
 using System.Text;
 using UnityEngine.Events;
 
@@ -30,7 +30,8 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
-        public Sprite sprite { get; set; }
+        Sprite _sprite;
+        public Sprite sprite { get => _sprite; set { _sprite = value; Debug.Log("Image " + name + ": sprite " + (value == null ? "null" : value.name)); } }
     }
 
     public class Shadow : MonoBehaviour
