@@ -23,9 +23,6 @@ public partial class Scene
         haptics.ModeDelaySlider.value = 0.25f;
         haptics.ModeDelayText = Label("HapticDelayText", haptics.transform);
 
-        // The pick's own image on the tool: the palette colours it, while TapHoldUI tints the tool image.
-        Find("ColorRuntimeManager").GetComponent<ColorRuntimeManager>().PickUIImage = Add<Image>("Pick", Find("Tool").transform);
-
         // Localized labels: Unity texts and TextMesh Pro texts, plain, with raw and with localized params.
         TextAssign(Label("MenuTitleLabel", menu), "UI_menu_title");
         TextAssign(Label("VersionLabel", menu), "UI_menu_version").Params = new[] { Application.version };

@@ -323,7 +323,8 @@ public partial class Scene
         for (int i = 0; i < 3; i++) ui.LivesImageList.Add(Add<Image>("Star" + (i + 1), ui.LivesGameObject.transform));
         var tapHold = ui.TapHoldUI = Add<TapHoldUI>("TapHoldUI", Canvas);
         tapHold.UIRectTransform = Add<RectTransform>("Tool", tapHold.transform);
-        tapHold.ToolImage = colors.PickUIImage = tapHold.UIRectTransform.gameObject.AddComponent<Image>();
+        tapHold.ToolImage = tapHold.UIRectTransform.gameObject.AddComponent<Image>();
+        colors.PickUIImage = Add<Image>("Pick", tapHold.UIRectTransform);
         ui.HighScoreMenuText = Label("HighScoreMenu", menuPanel);
         ui.HighScoreGameOver = Label("HighScoreGameOver", gameOverPanel);
         ui.CurrentScoreGameOver = Label("ScoreGameOver", gameOverPanel);

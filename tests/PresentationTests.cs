@@ -9,12 +9,6 @@ public class PresentationTests
 {
     static string AtLevel(int index) => "{\"PPKey_CurrentLevel\":{\"type\":\"int\",\"value\":" + index + "}," + TestGame.TutorialDone.Substring(1);
 
-    /// <summary>The game as a fresh launch has it: the level shapes come from the generator seeded as at launch.</summary>
-    static TestGame Launch(string prefs = null)
-    {
-        Random.InitState(0);
-        return new TestGame(prefs);
-    }
 
     static void CarveTooDeep(TestGame game, int x)
     {
@@ -56,7 +50,7 @@ public class PresentationTests
     [Fact]
     public void J8_EachLevelShowsItsPaletteTheBonusLevelTheBonusPaletteALostLifeBlinksAndThePaletteButtonsReachTheAsset()
     {
-        using var game = Launch(AtLevel(3));
+        using var game = new TestGame(AtLevel(3));
         var palettes = ColorDataManager.Instance;
         AssertShown(palettes.ColorDataSOList[3].ColorData);
 
@@ -82,7 +76,7 @@ public class PresentationTests
     [Fact]
     public void J9_EffectsAndTheClayLoopPlayAtTheSliderVolumeAndTheLoopStopsAtOnceOnAWin()
     {
-        using var game = Launch(TestGame.TutorialDone);
+        using var game = new TestGame(TestGame.TutorialDone);
         game.Run("frames 2", "slide VolumeSlider 0.2");
         var audio = AudioManager.Instance;
         var loop = audio.AudioSourceClayDeformationLoop;
@@ -113,7 +107,7 @@ public class PresentationTests
     [Fact]
     public void J10_TheTestPanelSetsTheCarvingPulsesAndLossesTutorialTapsAndAnImperfectWinVibrate()
     {
-        using var game = Launch();
+        using var game = new TestGame();
         var shown = game.Run("frames 2", "slide HapticModeSlider 6", "slide HapticDelaySlider 0.5", "show");
         Assert.Contains("HapticModeText: HeavyImpact", shown);
         Assert.Contains("HapticDelayText: 0.50", shown);
@@ -139,7 +133,7 @@ public class PresentationTests
     [Fact]
     public void J11_LabelsFontsAndSpritesFollowEachLanguageChangeWhichIsSavedAndTheArrowKeysCycleTheTestFont()
     {
-        using var game = Launch();
+        using var game = new TestGame();
         var shown = game.Run("frames 2", "show");
         foreach (var label in new[] { "MenuTitleLabel: Pottery", "PlayLabel: Play", "LanguageLabel: Language: English", "VersionLabel: Version 1.0", "VolumeText: 音量" })
             Assert.Contains(label, shown);
@@ -172,7 +166,7 @@ public class PresentationTests
     [Fact]
     public void PaletteIndicesSkipBonusLevelsAndGeneratedTexturesRunFromTheBottomRow()
     {
-        using var game = Launch();
+        using var game = new TestGame();
         var palettes = ColorDataManager.Instance;
         var list = palettes.ColorDataSOList;
         foreach (var (index, palette) in new[] { (0, 0), (3, 3), (5, 0), (7, 2), (10, 0), (13, 3) })
@@ -189,7 +183,7 @@ public class PresentationTests
     [Fact]
     public void APitchStepNeedsMinAudioChangeTimeSinceTheLastAndALossToZeroLivesGivesNoLifeLostSoundOrWarning()
     {
-        using var game = Launch(TestGame.TutorialDone);
+        using var game = new TestGame(TestGame.TutorialDone);
         game.StartLevel();
         var audio = AudioManager.Instance;
         var start = game.Scene.GameplayManager.OnClayDeformationStart;
@@ -215,7 +209,7 @@ public class PresentationTests
     [Fact]
     public void TheParserSkipsCommentsTurnsNewlineTokensIntoLinesKeepsTheFirstOfADuplicateAndLogsBadLines()
     {
-        using var game = Launch();
+        using var game = new TestGame();
         game.Log.Clear();
         var english = LocalizationDataManager.Instance.LoadLanguage(0);
 
@@ -231,7 +225,7 @@ public class PresentationTests
     [Fact]
     public void AMissingKeyGivesTheKeyBackAndParamsAreFormattedRawOrLocalized()
     {
-        using var game = Launch();
+        using var game = new TestGame();
         game.Run("frames 2");
         var localization = LocalizationRuntimeManager.Instance;
         Assert.Equal("UI_missing", localization.GetCurrentLanguageValueForKey("UI_missing"));
