@@ -25,7 +25,7 @@ public class ColorInputField : MonoBehaviour, ISelectHandler, IDeselectHandler
     {
         // Text that does not parse is reverted to the last accepted colour when the field loses
         // focus.
-        if(!ColorUtility.TryParseHtmlString(InputField.text, out var result))
+        if(!ColorUtility.TryParseHtmlString("#" + InputField.text, out var result))
         {
             SetCurrentColorExternal(CurrentColor);
         }

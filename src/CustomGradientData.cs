@@ -112,6 +112,7 @@ public class CustomGradientData : ScriptableObject
         tex = null;
     }
 
+    [ContextMenu("Reverse Gradients To Lower Hue")]
     public void ReverseGradientsToLowerHue()
     {
         int c = Gradients.Count;
@@ -125,6 +126,7 @@ public class CustomGradientData : ScriptableObject
         }
     }
 
+    [ContextMenu("Reverse Gradients To Higher Hue")]
     public void ReverseGradientsToHigherHue()
     {
         int c = Gradients.Count;
@@ -137,6 +139,7 @@ public class CustomGradientData : ScriptableObject
         }
     }
 
+    [ContextMenu("Sort Gradients By Lowest Hue")]
     public void SortGradientsByLowestHue()
     {
         // Ascending by LowestGradientHue.
@@ -146,6 +149,7 @@ public class CustomGradientData : ScriptableObject
        });
     }
 
+    [ContextMenu("Sort Gradients By Highest Hue")]
     public void SortGradientsByHighestHue()
     {
         Gradients.Sort((a, b) =>
@@ -153,5 +157,17 @@ public class CustomGradientData : ScriptableObject
             // Same key as SortGradientsByLowestHue, in descending order.
             return CustomGradientUtilities.LowestGradientHue(a) < CustomGradientUtilities.LowestGradientHue(b) ? 1 : -1;
         });
+    }
+
+    [ContextMenu("Preview Gradients In Scene")]
+    public void PreviewGradientsInScene()
+    {
+        CustomGradientLRDisplay.Instance.PreviewGradientsInScene(Gradients);
+    }
+
+    [ContextMenu("Clear Preview")]
+    public void ClearPreview()
+    {
+        CustomGradientLRDisplay.Instance.ClearPreview();
     }
 }
