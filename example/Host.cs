@@ -59,7 +59,7 @@ public class Host
     void Click(string name)
     {
         var button = Control<Button>(name);
-        if (button.isActiveAndEnabled && button.interactable) button.onClick.Invoke();
+        if (button.isActiveAndEnabled && button.interactable && !UnderHiddenCanvas(button.transform)) button.onClick.Invoke();
         else _out.WriteLine(name + " is not clickable now");
     }
 

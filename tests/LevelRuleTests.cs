@@ -89,3 +89,40 @@ public class LevelRuleTests
         Assert.Equal(new[] { 4, 9, 14 }, Enumerable.Range(0, 16).Where(gm.IsIndexBonusLevel));
     }
 }
+
+public class TutorialStepTests
+{
+    [Fact]
+    public void LaterTutorialStepsOpenOnTheirEventsAndCloseOnATapOnlyAfterTheirTimers()
+    {
+        using var game = new TestGame();
+        game.StartLevel();
+        var gm = game.Scene.GameplayManager;
+        gm.AllowedCarveTimeWithoutTakingLife = 0f;
+        game.Run("press 620 900", "move 620 910", "release", "frames 2");
+        Assert.Equal(2, gm.CurrentLives);
+        Assert.True(Scene.Find("TutorialStep3").activeSelf);
+
+        game.Run("press 300 900", "release");
+        Assert.True(Scene.Find("TutorialStep3").activeSelf);
+        game.Run("frames 130", "press 300 900", "release");
+        Assert.False(Scene.Find("TutorialStep3").activeSelf);
+        Assert.Equal(1, PlayerPrefs.GetInt("TutorialStep3"));
+
+        gm.SetNewLives(0);
+        Assert.True(Scene.Find("TutorialStep4").activeSelf);
+        game.Run("frames 130");
+        Assert.Equal(1, PlayerPrefs.GetInt("TutorialStep4"));
+
+        gm.AllowedCarveTimeWithoutTakingLife = 10f;
+        game.Run("click GameOverContinueButton", "frames 3");
+        game.CarveAll(620);
+        gm.OverrideNextLevelIndex = 4;
+        game.Run("click ContinueButton", "frames 3");
+        Assert.True(gm.IsBonusLevel);
+        Assert.True(Scene.Find("TutorialStep5").activeSelf);
+        game.Run("frames 130", "press 300 900", "release");
+        Assert.False(Scene.Find("TutorialStep5").activeSelf);
+        Assert.Equal(1, PlayerPrefs.GetInt("TutorialStep5"));
+    }
+}
