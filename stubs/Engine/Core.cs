@@ -44,7 +44,6 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type) => Engine.LiveComponents().FirstOrDefault(c => type.IsInstanceOfType(c));
-        public static T[] FindObjectsOfType<T>() where T : Object => Engine.LiveComponents().OfType<T>().ToArray();
     }
 
     public sealed class GameObject : Object
@@ -68,8 +67,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy => !_destroyed && _activeSelf && (transform._parent == null || transform._parent.gameObject.activeInHierarchy);
-        public bool CompareTag(string t) => tag == t;
-
         public void SetActive(bool value)
         {
             if (_activeSelf == value) return;
@@ -93,21 +90,11 @@ namespace UnityEngine
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => _components.FirstOrDefault(c => !c._destroyed && type.IsInstanceOfType(c));
         public T[] GetComponents<T>() => _components.Where(c => !c._destroyed).OfType<T>().ToArray();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var result = new List<T>();
             Engine.Walk(this, go => { if (includeInactive || go.activeInHierarchy) result.AddRange(go.GetComponents<T>()); return true; });
             return result.ToArray();
-        }
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t != null; t = t._parent)
-            {
-                var c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default;
         }
     }
 
@@ -125,9 +112,7 @@ namespace UnityEngine
         public T GetComponent<T>() => _go.GetComponent<T>();
         public Component GetComponent(Type type) => _go.GetComponent(type);
         public T[] GetComponents<T>() => _go.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => _go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _go.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => _go.GetComponentInParent<T>();
         internal virtual bool IsEnabled => true;
     }
 
@@ -156,14 +141,8 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) { foreach (var c in _coroutines.Where(c => c.MethodName == methodName).ToList()) Engine.StopCoroutine(c); }
         public void StopCoroutine(IEnumerator routine) { foreach (var c in _coroutines.Where(c => c.Routine == routine).ToList()) Engine.StopCoroutine(c); }
         public void StopCoroutine(Coroutine routine) { if (routine != null) Engine.StopCoroutine(routine); }
-        public void StopAllCoroutines() { foreach (var c in _coroutines.ToList()) Engine.StopCoroutine(c); }
 
-        public void Invoke(string methodName, float time) => Engine.Invokes.Add(new Engine.PendingInvoke { Target = this, Method = methodName, Due = Time.time + time, Repeat = -1 });
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.Invokes.Add(new Engine.PendingInvoke { Target = this, Method = methodName, Due = Time.time + time, Repeat = repeatRate });
-        public void CancelInvoke() => Engine.Invokes.RemoveAll(i => i.Target == this);
-        public void CancelInvoke(string methodName) => Engine.Invokes.RemoveAll(i => i.Target == this && i.Method == methodName);
-        public bool IsInvoking(string methodName) => Engine.Invokes.Any(i => i.Target == this && i.Method == methodName);
-        public static void print(object message) => Debug.Log(message);
+        public void Invoke(string methodName, float time) => Engine.Invokes.Add(new Engine.PendingInvoke { Target = this, Method = methodName, Due = Time.time + time });
     }
 
     public class ScriptableObject : Object
@@ -179,8 +158,6 @@ namespace UnityEngine
         }
     }
 
-    public enum Space { World, Self }
-
     public class Transform : Component, IEnumerable
     {
         internal Transform _parent;
@@ -189,13 +166,9 @@ namespace UnityEngine
         Quaternion _localRotation = Quaternion.identity;
 
         public Transform parent { get => _parent; set => SetParent(value, true); }
-        public Transform root => _parent == null ? this : _parent.root;
         public int childCount => _children.Count;
         public Transform GetChild(int index) => _children[index];
         public IEnumerator GetEnumerator() => _children.ToList().GetEnumerator();
-        public Transform Find(string n) => _children.FirstOrDefault(c => c.name == n);
-        public int GetSiblingIndex() => _parent == null ? 0 : _parent._children.IndexOf(this);
-        public void SetAsLastSibling() { if (_parent != null) { _parent._children.Remove(this); _parent._children.Add(this); } }
 
         public void SetParent(Transform p, bool worldPositionStays = true)
         {
@@ -220,7 +193,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => _localPosition; set => _localPosition = value; }
         public Quaternion localRotation { get => _localRotation; set => _localRotation = value; }
         public Vector3 localScale { get => _localScale; set => _localScale = value; }
-        public Vector3 localEulerAngles { get => _localRotation.eulerAngles; set => _localRotation = Quaternion.Euler(value); }
         public Vector3 position
         {
             get => _parent == null ? _localPosition : _parent.TransformPoint(_localPosition);
@@ -248,18 +220,6 @@ namespace UnityEngine
             local = Quaternion.Inverse(_localRotation) * local;
             return new Vector3(Div(local.x, _localScale.x), Div(local.y, _localScale.y), Div(local.z, _localScale.z));
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
-
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-        {
-            var q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) _localRotation = _localRotation * q;
-            else rotation = q * rotation;
-        }
-        public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) => Rotate(new Vector3(x, y, z), relativeTo);
-        public void Translate(Vector3 t, Space relativeTo = Space.Self) => position += relativeTo == Space.Self ? TransformDirection(t) : t;
         public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
         public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
@@ -272,8 +232,6 @@ namespace UnityEngine
     // Base of what a coroutine can wait on.
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal float Seconds; public WaitForSeconds(float seconds) { Seconds = seconds; } }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -286,18 +244,6 @@ namespace UnityEngine
         readonly float _until;
         public WaitForSecondsRealtime(float time) { _until = Time.realtimeSinceStartup + time; }
         public override bool keepWaiting => Time.realtimeSinceStartup < _until;
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> _p;
-        public WaitUntil(Func<bool> predicate) { _p = predicate; }
-        public override bool keepWaiting => !_p();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> _p;
-        public WaitWhile(Func<bool> predicate) { _p = predicate; }
-        public override bool keepWaiting => _p();
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -341,7 +287,7 @@ namespace UnityEngine
         /// <summary>Raised at the start of each frame, before any script runs (input and native answers land here).</summary>
         public static event Action BeforeUpdate;
 
-        internal class PendingInvoke { public MonoBehaviour Target; public string Method; public float Due; public float Repeat; }
+        internal class PendingInvoke { public MonoBehaviour Target; public string Method; public float Due; }
 
         /// <summary>Clears the world: every object, coroutine, invoke and the clock.</summary>
         public static void Reset()
@@ -483,21 +429,18 @@ namespace UnityEngine
                 foreach (var c in Active()) if (c._started && Alive(c)) Send(c, "FixedUpdate");
                 Rigidbody.SimulateAll(Time.fixedDeltaTime);
                 InFixedUpdate = false;
-                RunCoroutines(co => co.Wait is WaitForFixedUpdate);
             }
 
             foreach (var c in Active()) if (c._started && Alive(c)) Send(c, "Update");
 
             foreach (var inv in Invokes.Where(i => i.Due <= Time.time).ToList())
             {
-                if (inv.Repeat >= 0f) inv.Due += Math.Max(inv.Repeat, 0.0001f); else Invokes.Remove(inv);
+                Invokes.Remove(inv);
                 if (inv.Target) Send(inv.Target, inv.Method);
-                else Invokes.Remove(inv);
             }
 
-            RunCoroutines(co => !(co.Wait is WaitForEndOfFrame || co.Wait is WaitForFixedUpdate));
+            RunCoroutines();
             foreach (var c in Active()) if (c._started && Alive(c)) Send(c, "LateUpdate");
-            RunCoroutines(co => co.Wait is WaitForEndOfFrame);
 
             foreach (var d in PendingDestroys.Where(d => d.due <= Time.time).ToList())
             {
@@ -558,13 +501,11 @@ namespace UnityEngine
             if (co.Parent != null && !co.Parent.Done && co.Parent.Wait == co) Advance(co.Parent);
         }
 
-        static void RunCoroutines(Func<Coroutine, bool> phase)
+        static void RunCoroutines()
         {
             foreach (var co in Coroutines.ToList())
             {
-                if (co.Done || !phase(co)) continue;
-                if (co.Wait is WaitForEndOfFrame || co.Wait is WaitForFixedUpdate) { Advance(co); continue; }
-                if (co.LastFrame == Time.frameCount) continue;
+                if (co.Done || co.LastFrame == Time.frameCount) continue;
                 bool ready = co.Wait switch
                 {
                     null => true,
@@ -730,13 +671,8 @@ namespace UnityEngine
         public static void LogWarning(object message, Object context = null) => Write(LogType.Warning, message);
         public static void LogError(object message, Object context = null) => Write(LogType.Error, message);
         public static void LogException(Exception exception, Object context = null) => Write(LogType.Exception, exception);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f) { }
     }
-
-    public enum RuntimePlatform { Android, IPhonePlayer, WindowsEditor, LinuxPlayer }
 
     public static class Application
     {
@@ -744,11 +680,8 @@ namespace UnityEngine
         public static event LogCallback logMessageReceived;
         internal static void RaiseLog(string text, LogType type) => logMessageReceived?.Invoke(text, "", type);
         public static bool isPlaying = true;
-        public static bool isEditor = false;
         public static int targetFrameRate = -1;
         public static string version = "1.0";
-        public static string identifier = "com.example.pottery";
-        public static RuntimePlatform platform = RuntimePlatform.Android;
         public static bool QuitRequested { get; internal set; }
         public static void Quit() { QuitRequested = true; Debug.Log("Application.Quit"); }
     }
@@ -759,12 +692,10 @@ namespace UnityEngine
         public static int height = 1920;
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    // The host's touches come as the mouse, so the touch list stays empty.
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
-        public TouchPhase phase;
     }
 
     public enum KeyCode
@@ -786,8 +717,6 @@ namespace UnityEngine
         public static Touch GetTouch(int index) => Touches[index];
         public static bool GetKey(KeyCode key) => Held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => Down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => Up.Contains(key);
-        public static bool GetMouseButton(int button) => Held.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => Down.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => Up.Contains(KeyCode.Mouse0 + button);
 
@@ -797,7 +726,6 @@ namespace UnityEngine
             if (pressed && Held.Add(key)) Down.Add(key);
             else if (!pressed && Held.Remove(key)) Up.Add(key);
         }
-        public static void SetTouches(params Touch[] touches) { Touches.Clear(); Touches.AddRange(touches); }
         internal static void EndFrame() { Down.Clear(); Up.Clear(); }
         public static void Reset() { Held.Clear(); Down.Clear(); Up.Clear(); Touches.Clear(); mousePosition = Vector3.zero; }
     }
