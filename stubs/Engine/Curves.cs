@@ -45,10 +45,6 @@ namespace UnityEngine
             }
         }
 
-        public int length => _keys.Length;
-
-        public Keyframe this[int index] => _keys[index];
-
         // Adds a key with smooth tangents and returns its index, or -1 when a key already sits at
         // that time. Smooth rule: the new key and its direct neighbours get auto tangents — an inner
         // key's in/out slope is (v_next - v_prev) / (t_next - t_prev), the first and last keys get
