@@ -6,13 +6,7 @@ namespace UnityEngine
 {
     public sealed class AudioClip : Object
     {
-        public float length { get; private set; }
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-            => new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) => new AudioClip { name = name };
     }
 
     public class AudioSource : Behaviour
@@ -24,16 +18,13 @@ namespace UnityEngine
         float _pitch = 1f;
         public float pitch { get => _pitch; set { if (_pitch == value) return; _pitch = value; Debug.Log("Audio " + name + ": pitch " + value.ToString("F3", CultureInfo.InvariantCulture)); } }
         public bool loop;
-        public bool mute;
-        public float time;
         public float volume { get => _volume; set => _volume = Mathf.Clamp01(value); }
         public bool isPlaying => _playing;
 
         void Log(string what, AudioClip c, float vol) =>
             Debug.Log("Audio " + name + ": " + what + " " + (c == null ? "null" : c.name) + " vol " + vol.ToString("F2", CultureInfo.InvariantCulture));
 
-        public void Play() { _playing = true; _paused = false; time = 0f; Log("Play", clip, _volume); }
-        public void Stop() { _playing = false; _paused = false; time = 0f; Log("Stop", clip, _volume); }
+        public void Play() { _playing = true; _paused = false; Log("Play", clip, _volume); }
         public void Pause() { if (_playing) { _playing = false; _paused = true; } Log("Pause", clip, _volume); }
         public void UnPause() { if (_paused) { _playing = true; _paused = false; } Log("UnPause", clip, _volume); }
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f) => Log("PlayOneShot", clip, _volume * volumeScale);

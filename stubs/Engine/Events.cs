@@ -14,8 +14,6 @@ namespace UnityEngine.Events
         [NonSerialized] List<UnityAction> _calls;
         List<UnityAction> Calls => _calls ??= new List<UnityAction>();
         public void AddListener(UnityAction call) => Calls.Add(call);
-        public void RemoveListener(UnityAction call) => Calls.RemoveAll(c => c == call);
-        public void RemoveAllListeners() => Calls.Clear();
         public void Invoke() { foreach (var c in Calls.ToArray()) c(); }
     }
 
@@ -24,8 +22,6 @@ namespace UnityEngine.Events
         [NonSerialized] List<UnityAction<T0>> _calls;
         List<UnityAction<T0>> Calls => _calls ??= new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => Calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Calls.RemoveAll(c => c == call);
-        public void RemoveAllListeners() => Calls.Clear();
         public void Invoke(T0 arg0) { foreach (var c in Calls.ToArray()) c(arg0); }
     }
 }
@@ -42,7 +38,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public Vector2 position { get; set; }
-        public Vector2 pressPosition { get; set; }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
     }
 

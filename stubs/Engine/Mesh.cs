@@ -1,5 +1,5 @@
 // Plain stand-in for Unity's Mesh, MeshFilter, Renderer, MeshRenderer, Collider and MeshCollider:
-// meshes keep real geometry (copies in and out, normals and bounds computed); renderers only keep state.
+// meshes keep real geometry (copies in and out, normals computed); renderers only keep state.
 using System;
 
 namespace UnityEngine
@@ -9,7 +9,6 @@ namespace UnityEngine
         Vector3[] _vertices = new Vector3[0], _normals = new Vector3[0];
         Vector2[] _uv = new Vector2[0];
         int[] _triangles = new int[0];
-        Bounds _bounds;
 
         public Mesh() { name = ""; }
 
@@ -19,7 +18,7 @@ namespace UnityEngine
         public Vector3[] vertices
         {
             get => (Vector3[])_vertices.Clone();
-            set { _vertices = value == null ? new Vector3[0] : (Vector3[])value.Clone(); RecalculateBounds(); }
+            set => _vertices = value == null ? new Vector3[0] : (Vector3[])value.Clone();
         }
         public int[] triangles
         {
@@ -35,22 +34,8 @@ namespace UnityEngine
         }
         public Vector2[] uv { get => (Vector2[])_uv.Clone(); set => _uv = value == null ? new Vector2[0] : (Vector2[])value.Clone(); }
         public Vector3[] normals { get => (Vector3[])_normals.Clone(); set => _normals = value == null ? new Vector3[0] : (Vector3[])value.Clone(); }
-        public int vertexCount => _vertices.Length;
-        public Bounds bounds { get => _bounds; set => _bounds = value; }
 
-        public void Clear()
-        {
-            _vertices = new Vector3[0]; _normals = new Vector3[0]; _uv = new Vector2[0]; _triangles = new int[0];
-            _bounds = default;
-        }
-
-        public void RecalculateBounds()
-        {
-            if (_vertices.Length == 0) { _bounds = default; return; }
-            Vector3 min = _vertices[0], max = _vertices[0];
-            foreach (var v in _vertices) { min = Vector3.Min(min, v); max = Vector3.Max(max, v); }
-            _bounds = new Bounds((min + max) * 0.5f, max - min);
-        }
+        public void RecalculateBounds() { }
 
         // Area-weighted: each triangle adds its unnormalized face normal to its three vertices.
         public void RecalculateNormals()
@@ -67,35 +52,12 @@ namespace UnityEngine
         }
 
         public void RecalculateTangents() { }
-
-        internal Mesh Copy()
-        {
-            return new Mesh
-            {
-                name = name + " Instance",
-                _vertices = (Vector3[])_vertices.Clone(), _normals = (Vector3[])_normals.Clone(),
-                _uv = (Vector2[])_uv.Clone(), _triangles = (int[])_triangles.Clone(), _bounds = _bounds,
-            };
-        }
     }
 
     public sealed class MeshFilter : Component
     {
-        Mesh _mesh;
-        bool _owned;
-
-        public Mesh sharedMesh { get => _mesh; set { _mesh = value; _owned = false; } }
-        // First access gives this filter its own copy of the shared mesh, as in Unity.
-        public Mesh mesh
-        {
-            get
-            {
-                if (_mesh == null) { _mesh = new Mesh(); _owned = true; }
-                else if (!_owned) { _mesh = _mesh.Copy(); _owned = true; }
-                return _mesh;
-            }
-            set { _mesh = value; _owned = true; }
-        }
+        public Mesh sharedMesh;
+        public Mesh mesh { set => sharedMesh = value; }
     }
 
     public class Renderer : Component
@@ -114,7 +76,6 @@ namespace UnityEngine
                 if (_material != null && !_owned) { _material = new Material(_material) { name = _material.name + " (Instance)" }; _owned = true; }
                 return _material;
             }
-            set { _material = value; _owned = false; }
         }
     }
 
@@ -122,8 +83,6 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        bool _enabled = true;
-        public bool enabled { get => _enabled; set => _enabled = value; }
         internal virtual bool Cast(Ray ray, float radius, float maxDistance, ref RaycastHit hit) => false;
     }
 
@@ -176,7 +135,7 @@ namespace UnityEngine
                 {
                     best = t;
                     found = true;
-                    hit = new RaycastHit { point = point, normal = normal, distance = t, collider = this, triangleIndex = i / 3 };
+                    hit = new RaycastHit { point = point, normal = normal, distance = t, collider = this };
                 }
             }
             return found;

@@ -17,35 +17,31 @@ namespace UnityEngine
     public class WWWForm
     {
         internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
-        public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value));
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString(CultureInfo.InvariantCulture));
+        public void AddField(string fieldName, int i) => fields.Add(new KeyValuePair<string, string>(fieldName, i.ToString(CultureInfo.InvariantCulture)));
     }
 
-    // GET, or POST of the form url-encoded, to http://<POTTERY_SERVER_HOST><path?query of url>. Unset: fails at once.
+    // POST of the form url-encoded to http://<POTTERY_SERVER_HOST><path?query of url>. Unset: fails at once.
     public class WWW : CustomYieldInstruction
     {
         static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         volatile bool _done;
 
-        public bool isDone => _done;
         public string error { get; private set; }
-        public byte[] bytes { get; private set; } = new byte[0];
-        public string text => Encoding.UTF8.GetString(bytes);
+        public string text { get; private set; } = "";
         public override bool keepWaiting => !_done;
 
-        public WWW(string url) : this(url, null) { }
         public WWW(string url, WWWForm form)
         {
             var host = Environment.GetEnvironmentVariable("POTTERY_SERVER_HOST");
             if (string.IsNullOrEmpty(host)) { error = "no server configured (POTTERY_SERVER_HOST unset)"; _done = true; return; }
             var target = "http://" + host + new Uri(url).PathAndQuery;
-            var fields = form?.fields.ToList();
+            var fields = form.fields.ToList();
             Task.Run(async () =>
             {
                 try
                 {
-                    using var response = fields == null ? await Client.GetAsync(target) : await Client.PostAsync(target, new FormUrlEncodedContent(fields));
-                    bytes = await response.Content.ReadAsByteArrayAsync();
+                    using var response = await Client.PostAsync(target, new FormUrlEncodedContent(fields));
+                    text = Encoding.UTF8.GetString(await response.Content.ReadAsByteArrayAsync());
                     if (!response.IsSuccessStatusCode) error = (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
                 catch (Exception e) { error = e.Message; }
@@ -57,7 +53,7 @@ namespace UnityEngine
     public class AndroidJavaObject
     {
         readonly string _className;
-        public AndroidJavaObject(string className, params object[] args) { _className = className; }
+        public AndroidJavaObject(string className) { _className = className; }
 
         public void Call(string methodName, params object[] args) => Received(methodName, args);
         public FieldType GetStatic<FieldType>(string fieldName)

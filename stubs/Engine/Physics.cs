@@ -1,33 +1,29 @@
 // Plain stand-in for Unity's physics: sphere casts against MeshCollider triangles in world space, and a
-// simple Rigidbody integrator (velocity, gravity, angular velocity, torque) stepped by the core's fixed update.
+// simple Rigidbody integrator (angular velocity, torque; no gravity) stepped by the core's fixed update.
 using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum ForceMode { Acceleration = 5 }
 
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
         public float distance { get; set; }
-        public int triangleIndex { get; set; }
         public Collider collider { get; set; }
-        public Transform transform => collider != null ? collider.transform : null;
     }
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = -5;
-
-        public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+        public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = default;
             bool found = false;
             float best = maxDistance;
             foreach (var c in Engine.LiveComponents().OfType<Collider>().ToList())
             {
-                if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
+                if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
                 var hit = default(RaycastHit);
                 if (c.Cast(ray, radius, best, ref hit) && hit.distance <= best)
                 {
@@ -120,28 +116,21 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
+        const float AngularDrag = 0.05f;
         Vector3 _torque;
 
-        public Vector3 velocity;
         public Vector3 angularVelocity;
         public float maxAngularVelocity = 7f;
-        public float angularDrag = 0.05f;
-        public float mass = 1f;
         public bool isKinematic;
         public bool useGravity = true;
 
-        public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
+        public Vector3 position => transform.position;
+        public Quaternion rotation => transform.rotation;
         public void MovePosition(Vector3 p) => transform.position = p;
         public void MoveRotation(Quaternion q) => transform.rotation = q;
 
-        // Inertia is taken as 1: Force/Acceleration act over the next step, Impulse/VelocityChange at once.
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
-        {
-            if (mode == ForceMode.Force || mode == ForceMode.Acceleration) _torque += torque;
-            else angularVelocity += torque;
-        }
-        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => AddTorque(transform.rotation * torque, mode);
+        // Inertia is taken as 1: the torque acts over the next step.
+        public void AddRelativeTorque(Vector3 torque, ForceMode mode) => _torque += transform.rotation * torque;
 
         internal static void SimulateAll(float dt)
         {
@@ -150,14 +139,12 @@ namespace UnityEngine
                 if (rb == null || rb.isKinematic) { if (rb != null) rb._torque = Vector3.zero; continue; }
                 var w = rb.angularVelocity + rb._torque * dt;
                 rb._torque = Vector3.zero;
-                w *= 1f / (1f + dt * rb.angularDrag);
+                w *= 1f / (1f + dt * AngularDrag);
                 if (w.magnitude > rb.maxAngularVelocity) w = w.normalized * rb.maxAngularVelocity;
                 rb.angularVelocity = w;
                 float speed = w.magnitude;
                 var tr = rb.transform;
                 if (speed > 0f) tr.rotation = Quaternion.AngleAxis(speed * dt * Mathf.Rad2Deg, w / speed) * tr.rotation;
-                if (rb.useGravity) rb.velocity += new Vector3(0f, -9.81f, 0f) * dt;
-                tr.position += rb.velocity * dt;
             }
         }
     }

@@ -8,15 +8,14 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
 
+    // Every view is orthographic (the scripts set orthographic and never turn it off).
     public class Camera : Behaviour
     {
+        const float NearClipPlane = 0.3f;
         public bool orthographic;
         public float orthographicSize = 5f;
-        public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 
@@ -30,12 +29,7 @@ namespace UnityEngine
             }
         }
 
-        public float aspect => (float)Screen.width / Screen.height;
-
-        // Half extents of the view at distance 1 (perspective) or absolute (orthographic).
-        Vector2 HalfView() => orthographic
-            ? new Vector2(orthographicSize * aspect, orthographicSize)
-            : new Vector2(Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * aspect, Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad));
+        Vector2 HalfView() => new Vector2(orthographicSize * Screen.width / Screen.height, orthographicSize);
 
         // The ray starts on the near clip plane, as in Unity.
         public Ray ScreenPointToRay(Vector3 pos)
@@ -44,10 +38,7 @@ namespace UnityEngine
             Vector3 right = t.right, up = t.up, fwd = t.forward, cam = t.position;
             float nx = pos.x / Screen.width * 2f - 1f, ny = pos.y / Screen.height * 2f - 1f;
             var h = HalfView();
-            if (orthographic)
-                return new Ray(cam + right * (nx * h.x) + up * (ny * h.y) + fwd * nearClipPlane, fwd);
-            var dir = (fwd + right * (nx * h.x) + up * (ny * h.y)).normalized;
-            return new Ray(cam + dir * (nearClipPlane / Vector3.Dot(dir, fwd)), dir);
+            return new Ray(cam + right * (nx * h.x) + up * (ny * h.y) + fwd * NearClipPlane, fwd);
         }
 
         // z is the depth along the camera's forward axis.
@@ -57,8 +48,7 @@ namespace UnityEngine
             var v = p - t.position;
             float x = Vector3.Dot(v, t.right), y = Vector3.Dot(v, t.up), z = Vector3.Dot(v, t.forward);
             var h = HalfView();
-            float nx = orthographic ? x / h.x : x / (z * h.x), ny = orthographic ? y / h.y : y / (z * h.y);
-            return new Vector3((nx + 1f) * 0.5f * Screen.width, (ny + 1f) * 0.5f * Screen.height, z);
+            return new Vector3((x / h.x + 1f) * 0.5f * Screen.width, (y / h.y + 1f) * 0.5f * Screen.height, z);
         }
     }
 
@@ -91,18 +81,14 @@ namespace UnityEngine
         Dictionary<int, Vector2> _offsets = new Dictionary<int, Vector2>();
         static readonly int ColorId = Shader.PropertyToID("_Color"), MainTexId = Shader.PropertyToID("_MainTex");
 
-        public Shader shader;
-
         public Material(Shader shader)
         {
-            this.shader = shader;
             name = "";
             _colors[ColorId] = Color.white;
         }
 
         public Material(Material source)
         {
-            shader = source.shader;
             name = source.name;
             _colors = new Dictionary<int, Color>(source._colors);
             _floats = new Dictionary<int, float>(source._floats);
@@ -110,8 +96,8 @@ namespace UnityEngine
             _offsets = new Dictionary<int, Vector2>(source._offsets);
         }
 
-        public Color color { get => GetColor(ColorId); set => SetColor(ColorId, value); }
-        public Texture mainTexture { get => GetTexture(MainTexId); set => SetTexture(MainTexId, value); }
+        public Color color { get => _colors.TryGetValue(ColorId, out var c) ? c : default; set => SetColor(ColorId, value); }
+        public Texture mainTexture { get => _textures.TryGetValue(MainTexId, out var t) && t != null ? t : null; set => SetTexture(MainTexId, value); }
         public Vector2 mainTextureOffset
         {
             get => _offsets.TryGetValue(MainTexId, out var o) ? o : Vector2.zero;
@@ -119,30 +105,24 @@ namespace UnityEngine
         }
 
         public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
-        public void SetColor(int nameID, Color value)
+        void SetColor(int nameID, Color value)
         {
             if (_colors.TryGetValue(nameID, out var old) && old.Equals(value)) return;
             _colors[nameID] = value;
             Debug.Log("Material " + name + ": " + Shader.IdToName(nameID) + " = " + value);
         }
-        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
-        public Color GetColor(int nameID) => _colors.TryGetValue(nameID, out var c) ? c : default;
 
         public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
-        public void SetTexture(int nameID, Texture value)
+        void SetTexture(int nameID, Texture value)
         {
             if (_textures.TryGetValue(nameID, out var old) && ReferenceEquals(old, value)) return;
             _textures[nameID] = value;
             Debug.Log("Material " + name + ": " + Shader.IdToName(nameID) + " = "
                 + (value == null ? "null" : value.name + " (" + value.width + "x" + value.height + ")"));
         }
-        public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
-        public Texture GetTexture(int nameID) => _textures.TryGetValue(nameID, out var t) && t != null ? t : null;
 
-        public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
         public void SetFloat(int nameID, float value) => _floats[nameID] = value;
-        public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
-        public float GetFloat(int nameID) => _floats.TryGetValue(nameID, out var f) ? f : 0f;
+        public float GetFloat(string name) => _floats.TryGetValue(Shader.PropertyToID(name), out var f) ? f : 0f;
     }
 
     public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
@@ -159,15 +139,13 @@ namespace UnityEngine
     public sealed class Texture2D : Texture
     {
         Color[] _pixels;
+        readonly TextureFormat _format;
 
-        public TextureFormat format { get; }
-
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
         {
             name = "";
-            _width = width; _height = height; format = textureFormat;
+            _width = width; _height = height; _format = textureFormat;
             _pixels = new Color[width * height];
             for (int i = 0; i < _pixels.Length; i++) _pixels[i] = Store(default);
         }
@@ -176,18 +154,16 @@ namespace UnityEngine
         Color Store(Color c)
         {
             static float Q(float v) => Mathf.Round(Mathf.Clamp01(v) * 255f) / 255f;
-            return new Color(Q(c.r), Q(c.g), Q(c.b), format == TextureFormat.RGB24 ? 1f : Q(c.a));
+            return new Color(Q(c.r), Q(c.g), Q(c.b), _format == TextureFormat.RGB24 ? 1f : Q(c.a));
         }
 
-        public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < _width && y < _height) _pixels[y * _width + x] = Store(color); }
         public Color GetPixel(int x, int y) => _pixels[Mathf.Clamp(y, 0, _height - 1) * _width + Mathf.Clamp(x, 0, _width - 1)];
         public void SetPixels(Color[] colors)
         {
             if (colors.Length != _pixels.Length) { Debug.LogError("Texture2D.SetPixels: array size does not match the texture"); return; }
             for (int i = 0; i < colors.Length; i++) _pixels[i] = Store(colors[i]);
         }
-        public Color[] GetPixels() => (Color[])_pixels.Clone();
-        public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
+        public void Apply() { }
 
         // 8-bit RGBA PNG; texture row 0 is the bottom image row.
         public byte[] EncodeToPNG()
@@ -282,7 +258,6 @@ namespace UnityEngine
             set => Array.Resize(ref _positions, Math.Max(0, value));
         }
         public void SetPosition(int index, Vector3 position) => _positions[index] = position;
-        public Vector3 GetPosition(int index) => _positions[index];
     }
 
     public class ParticleSystem : Component
@@ -305,7 +280,6 @@ namespace UnityEngine
         bool _playing;
 
         public MainModule main => new MainModule(this);
-        public bool isPlaying => _playing;
 
         public void Play(bool withChildren = true)
         {
@@ -319,7 +293,6 @@ namespace UnityEngine
             _playing = false;
             Debug.Log("ParticleSystem " + name + ": Stop");
         }
-        public void Clear(bool withChildren = true) { }
     }
 
     public static class Gizmos
@@ -328,7 +301,6 @@ namespace UnityEngine
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawCube(Vector3 center, Vector3 size) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
         public static void DrawWireSphere(Vector3 center, float radius) { }
     }
 }

@@ -83,14 +83,13 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        public enum CharacterValidation { None, Integer, Decimal, Alphanumeric, Name, EmailAddress }
+        public enum CharacterValidation { None, Integer, Alphanumeric }
         public class OnChangeEvent : UnityEvent<string> { }
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public CharacterValidation characterValidation { get; set; }
         string _text = "";
 
-        // Assigned text is filtered character by character as if typed; Name and EmailAddress are
-        // not checked.
+        // Assigned text is filtered character by character as if typed.
         public string text
         {
             get => _text;
@@ -111,7 +110,6 @@ namespace UnityEngine.UI
             switch (characterValidation)
             {
                 case CharacterValidation.Integer: return digit || (c == '-' && sb.Length == 0);
-                case CharacterValidation.Decimal: return digit || (c == '-' && sb.Length == 0) || (c == '.' && !sb.ToString().Contains('.'));
                 case CharacterValidation.Alphanumeric: return digit || (c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z');
                 default: return true;
             }
