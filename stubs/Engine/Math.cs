@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine's maths API (vectors, Quaternion, Mathf, Ray, Plane, Bounds),
+// Plain stand-in for the Unity engine's maths API (vectors, Quaternion, Mathf, Ray, Plane),
 // written for this project's scripts.
 using System;
 using System.Globalization;
@@ -11,11 +11,9 @@ namespace UnityEngine
         public const float Deg2Rad = MathF.PI / 180f;
         public const float Rad2Deg = 180f / MathF.PI;
         public const float Epsilon = float.Epsilon;
-        public const float Infinity = float.PositiveInfinity;
 
         public static float Sin(float f) => MathF.Sin(f);
         public static float Cos(float f) => MathF.Cos(f);
-        public static float Tan(float f) => MathF.Tan(f);
         public static float Sqrt(float f) => MathF.Sqrt(f);
         public static float Abs(float f) => MathF.Abs(f);
         public static float Pow(float f, float p) => MathF.Pow(f, p);
@@ -118,8 +116,6 @@ namespace UnityEngine
             return MathF.Acos(Mathf.Clamp(Dot(from, to) / denom, -1f, 1f)) * Mathf.Rad2Deg;
         }
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-        public static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(MathF.Min(a.x, b.x), MathF.Min(a.y, b.y), MathF.Min(a.z, b.z));
-        public static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(MathF.Max(a.x, b.x), MathF.Max(a.y, b.y), MathF.Max(a.z, b.z));
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
@@ -355,19 +351,5 @@ namespace UnityEngine
         }
 
         public override string ToString() => "(normal:" + _normal + ", distance:" + _distance.ToString("F2", CultureInfo.InvariantCulture) + ")";
-    }
-
-    [Serializable]
-    public struct Bounds : IEquatable<Bounds>
-    {
-        Vector3 _center;
-        Vector3 _extents;
-
-        public Bounds(Vector3 center, Vector3 size) { _center = center; _extents = size * 0.5f; }
-
-        public bool Equals(Bounds other) => _center.Equals(other._center) && _extents.Equals(other._extents);
-        public override bool Equals(object other) => other is Bounds b && Equals(b);
-        public override int GetHashCode() => _center.GetHashCode() ^ (_extents.GetHashCode() << 2);
-        public override string ToString() => "Center: " + _center + ", Extents: " + _extents;
     }
 }
