@@ -102,9 +102,11 @@ public class Host
         var gameplay = logic.GetState<GameStateGameplay>();
         var gm = _scene.GameplayManager;
         var score = _scene.ScoreManager;
+        var music = Scene.Find("Music").GetComponent<AudioSource>();
         string sub = logic.CurrentState == gameplay ? " / " + gameplay.MySubStateMachine.CurrentState?.GetType().Name : "";
         _out.WriteLine($"state {logic.CurrentState?.GetType().Name}{sub} | level index {gm.CurrentLevelIndex} | lives {gm.CurrentLives} | " +
-                       $"score {score.CurrentScore} (display {score.DisplayScore}, high {score.MaxScore}) | progress {Scene.Find("Progress").GetComponent<Slider>().value:0.00}");
+                       $"score {score.CurrentScore} (display {score.DisplayScore}, high {score.MaxScore}) | progress {Scene.Find("Progress").GetComponent<Slider>().value:0.00}" +
+                       $" | music {(music.isPlaying ? "playing" : "stopped")} vol {music.volume:0.00}");
         foreach (var go in Engine.AllObjects.Where(g => g.activeInHierarchy && !UnderHiddenCanvas(g.transform)))
         {
             foreach (var text in go.GetComponents<Text>().Where(t => t.enabled && t.text != ""))

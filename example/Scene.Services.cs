@@ -22,10 +22,9 @@ public partial class Scene
         labels.TextGameOver = Label("GameOverText", gameOverPanel);
         labels.Notquiteright = Label("NotQuiteRightText", gameOverPanel);
         labels.Retry = Label("RetryText", gameOverPanel);
-        labels.scnedTxt = Label("SecondChanceText", gameOverPanel);
         labels.ToPostOver = Label("TapToContinueText", won);
         labels.levelPas = Label("LevelCompleteText", won);
-        labels.newTxt = Label("NewRecordText", won);
+        labels.newTxt = Find("NewRecordWon").GetComponent<UnityEngine.UI.Text>();
         labels.LevelTxt = Label("LevelWordWonText", won);
         labels.step1 = Label("Step1Text", Find("TutorialStep1").transform);
         labels.step2 = Label("Step2Text", Find("TutorialStep2").transform);
@@ -40,6 +39,7 @@ public partial class Scene
         var belvarenAds = Add<BelvarenDalmevanAdsManager>("BelvarenDalmevanAdsManager", managers);
         belvarenAds.RewardVideoButtonRoot = Go("SecondChance", gameOverPanel);
         belvarenAds.RewardVideoButton = Button("SecondChanceButton", belvarenAds.RewardVideoButtonRoot.transform, belvarenAds.ShowRewardVideo);
+        labels.scnedTxt = Label("SecondChanceText", belvarenAds.RewardVideoButton.transform);
         Button("GameOverContinueButton", gameOverPanel, belvarenAds.SetShowInterstitialAndGoToPostOver);
 
         Add<BelvarenDalmevanCohortManager>("BelvarenDalmevanCohortManager", managers);

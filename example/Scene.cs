@@ -281,9 +281,7 @@ public partial class Scene
         gm.BonusLevelObjects = new List<GameObject> { bonusObject };
         gm.NormalLevelObjects = new List<GameObject> { normalObject, guide };
         gm.OffsetCurve = Linear();
-
-        ScoreManager = Add<ScoreManager>("ScoreManager", managers);
-        ScoreManager.ScoreOnLevelCompletePerLifeStar = 10;
+        gm.MaxDistanceDifference = 0.5f;
 
         var audio = Add<AudioManager>("AudioManager", managers);
         audio.AudioSourceMusic = Add<AudioSource>("Music", audio.transform);
@@ -293,6 +291,7 @@ public partial class Scene
         audio.AudioSourceClayDeformationLoop = Add<AudioSource>("ClayLoop", audio.transform);
         audio.AudioSourceClayDeformationLoop.clip = AudioClip.Create("clay_loop", 44100, 1, 44100, false);
         audio.AudioSourceClayDeformationLoop.loop = true;
+        audio.AudioSourceClayDeformationLoop.playOnAwake = false;
         audio.DeformationVolumeCurve = Linear();
         audio.MaxClayDeformationVolumeInitial = 0.8f;
         audio.SFXSessionStart = Sfx("session_start");
@@ -334,8 +333,11 @@ public partial class Scene
         ui.CurrentScoreGameplay = Label("Score", gameplayScore);
         ui.UseScale = true;
         ui.ScaleCurve = Linear(1f, 1.3f);
-        ui.NewRecordGameOver = Label("NewRecordGameOver", gameOverPanel, "NEW RECORD").gameObject;
-        ui.NewRecordGameWon = Label("NewRecordWon", wonPanel, "NEW RECORD").gameObject;
+        // Hidden until GameplayUI.OnNewRecordReached shows them; Cscript writes the won one's text.
+        ui.NewRecordGameOver = Go("NewRecordGameOver", gameOverPanel, false);
+        ui.NewRecordGameOver.AddComponent<Text>().text = "NEW RECORD";
+        ui.NewRecordGameWon = Go("NewRecordWon", wonPanel, false);
+        ui.NewRecordGameWon.AddComponent<Text>();
         ui.ScoreFloatingTextTargetTransform = ui.CurrentScoreGameplay.rectTransform;
         ui.LevelDotsRootRootObject = Go("LevelDotsRoot", Canvas);
         ui.LevelDotsRootObject = Go("LevelDots", ui.LevelDotsRootRootObject.transform, false);
@@ -348,6 +350,11 @@ public partial class Scene
         }
         ui.StarsLivesRootGameObject = ui.LivesGameObject;
         ui.ZonesAreasRootGameObject = ui.LevelDotsRootRootObject;
+
+        // The score manager comes after GameplayUI: its Start raises the saved high score, which
+        // GameplayUI's Start subscribes to.
+        ScoreManager = Add<ScoreManager>("ScoreManager", managers);
+        ScoreManager.ScoreOnLevelCompletePerLifeStar = 10;
 
         // ---- tutorial ----
         var tutorial = Add<TutorialManager>("TutorialManager", Canvas);

@@ -103,10 +103,12 @@ public class BelvarenDalmevanCohortManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Sets up the behaviours of the player's cohort for the level.
+    /// Sets up the behaviours of the player's cohort for the level, clearing the last level's first:
+    /// a level jump sets up without a clear.
     /// </summary>
     private void SetupObstacles(int levelIndex)
     {
+        ClearObstacles();
         var behaviours = SetupableDataPerCohortList[FinalCohortIndex].SetupableBehaviourList;
         for (int i = 0; i < behaviours.Count; i++)
         {

@@ -759,6 +759,7 @@ public class GameplayManager : MonoBehaviour
     public void ForceUnsetup()
     {
         // Same teardown as after a game over, but without OnGameOver or a state change.
+        StopCoroutine("GameplayCheckProgress");
         ModifyingMeshController.EnableMeshDetection(false);
         OnPreGameOver.Invoke();
         GameOverToOtherStateUnsetup();

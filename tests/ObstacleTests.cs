@@ -50,6 +50,11 @@ public class ObstacleTests : IDisposable
         Assert.Equal(2, game.Scene.GameplayManager.CurrentLives);
         Assert.Contains("Did hit spike sphere", game.Log);
 
+        // A developer jump sets the new level up without a win or teardown: only its two arcs stand.
+        game.Run("hold DevHoldButton", "frames 610", "unhold DevHoldButton", "type DevTargetLevelField 4", "click DevJumpToLevelButton", "frames 3");
+        Assert.Equal(2, Arcs.ArcInstanceList.Count);
+        Assert.False(arc);
+
         game.Run("click PauseButton", "click PauseMenuButton", "frames 2");
         Assert.Empty(Arcs.ArcInstanceList);
         Assert.False(arc);

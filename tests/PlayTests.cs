@@ -44,9 +44,12 @@ public class PlayTests
     {
         using var game = new TestGame(TestGame.TutorialDone);
         game.StartLevel();
-        game.CarveAll();
-        var shown = game.Run("show");
+        game.Run("press 850 470");
+        for (int y = 470; y <= 1450; y += 5) game.Run($"move 850 {y}");
+        var shown = game.Run("release", "frames 60", "show");
         Assert.Contains("state GameStateLevelWon", shown);
+        Assert.True(Scene.Find("Progress").GetComponent<Slider>().value > 0.5f);
+        Assert.Contains(game.Log, l => l.Contains("PlayOneShot progress_report"));
         Assert.NotNull(Scene.Find("WinCelebrationPrefab(Clone)"));
 
         shown = game.Run("click ContinueButton", "frames 3", "show");
@@ -179,5 +182,9 @@ public class PlayTests
         Assert.Contains("state GameStateMenu", shown);
         Assert.False(gm.RootObjectToActivate.activeSelf);
         Assert.Equal(1f, Time.timeScale);
+
+        game.Run("frames 30", "click PlayButton", "frames 3");
+        game.CarveAll();
+        Assert.Single(game.Log, l => l == "Native: {\"cmd\":\"7\"}");
     }
 }
