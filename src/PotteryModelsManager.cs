@@ -14,6 +14,12 @@ public class PotteryModelsManager : ScriptableObject
 
      public List< PotteryModelData> PotteryModels;
 
+    [Serializable]
+    public class PotteryModelData
+    {
+        public Vector3[] RingVertices;
+    }
+
      public static PotteryModelsManager Instance
      {
           get

@@ -211,14 +211,19 @@ public class PresentationTests
     {
         using var game = new TestGame();
         game.Log.Clear();
-        var english = LocalizationDataManager.Instance.LoadLanguage(0);
+        // The language's folder points at the test's own faulty file for this one load.
+        var language = LocalizationDataManager.Instance.GetLanguageDataForIndex(0);
+        var folder = language.RootFolderLocation;
+        language.RootFolderLocation = System.IO.Path.Combine(System.AppContext.BaseDirectory, "Data", "Localization");
+        var loaded = LocalizationDataManager.Instance.LoadLanguage(0);
+        language.RootFolderLocation = folder;
 
-        Assert.DoesNotContain(english.Keys, k => k.StartsWith("#"));
-        Assert.Equal("Three mistakes and" + System.Environment.NewLine + "you lose the level", english["UI_tutorial_step4"]);
-        Assert.Equal("Great!", english["UI_gameplay_great"]);
-        Assert.False(english.ContainsKey("this line has no delimiter"));
-        Assert.Contains(game.Log, l => l.StartsWith("Warning line in file ui\" line 29") && l.Contains("Key = \"UI_gameplay_great\""));
-        Assert.Contains(game.Log, l => l.StartsWith("Invalid line in file ui\" line 30 \"this line has no delimiter\""));
+        Assert.DoesNotContain(loaded.Keys, k => k.StartsWith("#"));
+        Assert.Equal("Three mistakes and" + System.Environment.NewLine + "you lose the level", loaded["UI_step"]);
+        Assert.Equal("Great!", loaded["UI_great"]);
+        Assert.False(loaded.ContainsKey("this line has no delimiter"));
+        Assert.Contains(game.Log, l => l.StartsWith("Warning line in file ui\" line 4") && l.Contains("Key = \"UI_great\""));
+        Assert.Contains(game.Log, l => l.StartsWith("Invalid line in file ui\" line 5 \"this line has no delimiter\""));
         Assert.Equal(2, game.Log.Count);
     }
 

@@ -29,9 +29,7 @@ public sealed class TestGame : IDisposable
     void OnLog(string text, string stack, LogType type)
     {
         Log.Add(text);
-        // The English file holds one duplicate and one invalid line on purpose; their errors are expected.
-        bool planted = text.StartsWith("Warning line in file") || text.StartsWith("Invalid line in file");
-        if ((type == LogType.Error || type == LogType.Exception) && !planted) Errors.Add(text);
+        if (type == LogType.Error || type == LogType.Exception) Errors.Add(text);
     }
 
     /// <summary>Runs host commands, one a line, and returns what they printed.</summary>
