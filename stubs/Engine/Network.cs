@@ -56,12 +56,8 @@ namespace UnityEngine
         public AndroidJavaObject(string className) { _className = className; }
 
         public void Call(string methodName, params object[] args) => Received(methodName, args);
-        public FieldType GetStatic<FieldType>(string fieldName)
-        {
-            if (_className == "com.unity3d.player.UnityPlayer" && fieldName == "currentActivity") return (FieldType)(object)NativeAdActivity.Instance;
-            Debug.Log("Native: no static " + _className + "." + fieldName);
-            return default;
-        }
+        // The game reads only UnityPlayer.currentActivity: the native ad activity.
+        public FieldType GetStatic<FieldType>(string fieldName) => (FieldType)(object)NativeAdActivity.Instance;
 
         internal virtual void Received(string methodName, object[] args) => Debug.Log("Native: " + _className + "." + methodName + "()");
     }
