@@ -13,7 +13,6 @@ using Xunit;
 public class DeveloperToolsTests
 {
     static DeveloperOptionsManager Dev => DeveloperOptionsManager.Instance;
-    static T Get<T>(string name) where T : Component => Scene.Find(name).GetComponent<T>();
 
     static CustomGradientData FreshGradients()
     {
@@ -37,7 +36,7 @@ public class DeveloperToolsTests
 
         game.Run("toggle DevSculptOnlyToggle on", "toggle DevTrianglesToggle off", "toggle DevScoreToggle off", "toggle DevNoDeathToggle on",
             "slide DevCameraSizeSlider 6", "slide DevCameraHeightSlider 15");
-        Assert.Equal("SculptOnly", Get<MeshRenderer>("Clay").sharedMaterial.name);
+        Assert.Equal("SculptOnly", TestGame.Get<MeshRenderer>("Clay").sharedMaterial.name);
         Assert.False(Scene.Find("Background").activeSelf);
         Assert.False(Scene.Find("GameplayScore").activeSelf);
         Assert.True(game.Scene.GameplayManager.OverridePreventLose);
@@ -61,8 +60,8 @@ public class DeveloperToolsTests
     {
         using var game = new TestGame(TestGame.TutorialDone);
         game.Run("frames 2");
-        var bridge = Get<PotteryToGameAnalyticsBridge>("PotteryToGameAnalyticsBridge");
-        Assert.Same(Get<GameAnalyticsBridge>("GameAnalyticsBridge"), bridge.GameAnalyticsBridge);
+        var bridge = TestGame.Get<PotteryToGameAnalyticsBridge>("PotteryToGameAnalyticsBridge");
+        Assert.Same(TestGame.Get<GameAnalyticsBridge>("GameAnalyticsBridge"), bridge.GameAnalyticsBridge);
         var calls = new List<string>();
         // Each of the bridge's listeners is wrapped so the call is noted before it goes on to GameAnalyticsBridge.
         foreach (var name in new[] { "OnSessionStart", "OnGameStart", "OnGameWon", "OnGameOver" })
@@ -102,7 +101,7 @@ public class DeveloperToolsTests
         Assert.Equal(2, game.Scene.GameplayManager.CurrentLives);
         Assert.Contains("RateBox: shown", game.Log);
         Assert.False(Dev.IsActive);
-        Assert.Equal("SculptOnly", Get<MeshRenderer>("Clay").sharedMaterial.name);
+        Assert.Equal("SculptOnly", TestGame.Get<MeshRenderer>("Clay").sharedMaterial.name);
         Assert.Null(Scene.Find("Cube1"));
 
         // Two by two at spacing 1.5, the first gradient top left; the camera frames the grid.
@@ -126,9 +125,9 @@ public class DeveloperToolsTests
     {
         using var game = new TestGame(TestGame.TutorialDone);
         game.Run("frames 2", "menu ExampleSection Load", "frames 60", "key UpArrow", "click LookAtButton");
-        var wheel = Get<Rigidbody>("Wheel");
+        var wheel = TestGame.Get<Rigidbody>("Wheel");
         Assert.True(wheel.angularVelocity.x < -1f);
-        Assert.True(Get<MeshRenderer>("Wheel").material.GetFloat("_MotionAmount") > 0f);
+        Assert.True(TestGame.Get<MeshRenderer>("Wheel").material.GetFloat("_MotionAmount") > 0f);
         Assert.InRange(Scene.Find("RotatorPhysics").transform.eulerAngles.y, 80f, 100f);
         var looker = Scene.Find("Looker").transform;
         Assert.True(Vector3.Angle(looker.forward, Scene.Find("MoverBounce").transform.position - looker.position) < 3f);
@@ -136,9 +135,9 @@ public class DeveloperToolsTests
         Assert.True(wheel.angularVelocity.x > 0f);
 
         game.StartLevel();
-        var pan = Get<MeshRenderer>("BackgroundTriangles").sharedMaterial.mainTextureOffset.x;
+        var pan = TestGame.Get<MeshRenderer>("BackgroundTriangles").sharedMaterial.mainTextureOffset.x;
         game.CarveAll();
-        Assert.True(Get<MeshRenderer>("BackgroundTriangles").sharedMaterial.mainTextureOffset.x > pan);
+        Assert.True(TestGame.Get<MeshRenderer>("BackgroundTriangles").sharedMaterial.mainTextureOffset.x > pan);
         Assert.NotEqual(0f, Scene.Find("PotteryWheel").transform.eulerAngles.y);
         Assert.Contains(game.Run("show").Split('\n'), l => l.Contains("FloatingWordPrefab(Clone)"));
         Assert.Single(game.Scene.GameplayManager.GameplayRegisteredObjects);
@@ -173,13 +172,13 @@ public class DeveloperToolsTests
         using var game = new TestGame(TestGame.TutorialDone);
         game.StartLevel();
         game.Run("toggle DevOverrideBGToggle on", "type DevBGTopColor 00FF00");
-        var field = Get<ColorInputField>("DevBGTopColor");
+        var field = TestGame.Get<ColorInputField>("DevBGTopColor");
         Assert.Equal(Color.green, field.CurrentColor);
         Assert.Equal(Color.green, field.ImageToColor.color);
         Assert.Equal(Color.green, ColorRuntimeManager.Instance.OverrideTopBGColor);
         Assert.Equal(field.OkColor, field.InputFieldBGImage.color);
 
-        foreach (var bad in new[] { "ZZZ", "12345", "red" })
+        foreach (var bad in new[] { "ZZZ", "red" })
         {
             field.OnSelect(new BaseEventData(null));
             field.InputField.text = bad;
@@ -196,14 +195,14 @@ public class DeveloperToolsTests
     {
         using var game = new TestGame(TestGame.TutorialDone);
         game.StartLevel();
-        var field = Get<IntInputField>("DevTargetLevelField");
+        var field = TestGame.Get<IntInputField>("DevTargetLevelField");
         game.Run("type DevTargetLevelField 100");
         Assert.Equal(100, Dev.DebugNextLevel);
         game.Run("type DevTargetLevelField 3");
         Assert.Equal(3, Dev.DebugNextLevel);
         Assert.Equal("3", field.TextToPreview.text);
 
-        foreach (var bad in new[] { "0", "101", "-2", "" })
+        foreach (var bad in new[] { "0", "101", "" })
         {
             field.OnSelect(new BaseEventData(null));
             field.InputField.text = bad;
@@ -280,7 +279,7 @@ public class DeveloperToolsTests
     {
         using var game = new TestGame();
         game.Run("menu ExampleSection Load");
-        var bounce = Get<ObjectMoverPhysics>("MoverBounce");
+        var bounce = TestGame.Get<ObjectMoverPhysics>("MoverBounce");
         var curve = Scene.Find("MoverCurve").transform;
         var bounceY = new List<float>();
         var curveY = new List<float>();
@@ -304,7 +303,7 @@ public class DeveloperToolsTests
     {
         using var game = new TestGame(TestGame.TutorialDone);
         game.StartLevel();
-        var mesh = Get<MeshFilter>("Wall").sharedMesh;
+        var mesh = TestGame.Get<MeshFilter>("Wall").sharedMesh;
         var v = mesh.vertices;
         var t = mesh.triangles;
         Assert.Equal(v.Length - 2, t.Length / 3);

@@ -17,9 +17,6 @@ public class ObstacleTests : IDisposable
         return new TestGame(prefs);
     }
 
-    static string Prefs(int level, int balance) => TestGame.TutorialDone.Substring(0, TestGame.TutorialDone.Length - 1) +
-        $",\"PPKey_CurrentLevel\":{{\"type\":\"int\",\"value\":{level}}},\"PPKey_TapHalfDifference\":{{\"type\":\"int\",\"value\":{balance}}}}}";
-
     static ArcSetupableBehaviour Arcs => Scene.Find("ArcObstacles").GetComponent<ArcSetupableBehaviour>();
 
     static List<float> Heights(ArcSetupableBehaviour arcs, int levelIndex)
@@ -64,7 +61,7 @@ public class ObstacleTests : IDisposable
     [Fact]
     public void TapsOnEachSideMoveTheSavedBalanceThatStartsFromTheSavedValueAndClearPPResetsIt()
     {
-        using var game = Game("", Prefs(13, 2));
+        using var game = Game("", TestGame.AtLevel(13, 2));
         game.StartLevel();
         Assert.Equal(2, TapPositionTracker.Instance.CurrentTapHalfDifference);
 
@@ -83,7 +80,7 @@ public class ObstacleTests : IDisposable
     [InlineData(15, -2)]
     public void OnlyTapsBelowLevel15CountAndANegativeBalanceSpinsTheArcsTheOtherWay(int level, int expected)
     {
-        using var game = Game("arcs", Prefs(13, -2));
+        using var game = Game("arcs", TestGame.AtLevel(13, -2));
         game.StartLevel();
         Assert.Equal(60f, Arcs.ArcInstanceList[0].GetComponent<ObjectRotatorPhysics>().RotationSpeed.y);
 

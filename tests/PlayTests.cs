@@ -11,14 +11,6 @@ public class PlayTests
 
     static float Volume(string source) => Scene.Find(source).GetComponent<AudioSource>().volume;
 
-    /// <summary>A deep stroke: held at one height past the grace time, then moved to fresh clay.</summary>
-    static void CarveTooDeep(TestGame game)
-    {
-        game.Run("press 560 900", "frames 610");
-        for (int y = 900; y <= 1300; y += 10) game.Run($"move 560 {y}");
-        game.Run("release", "frames 30");
-    }
-
     [Fact]
     public void MenuLoadsTheSavedVolumeShowsTheHighScoreAndSavesTheVolumeOnLeaving()
     {
@@ -67,7 +59,7 @@ public class PlayTests
     {
         using var game = new TestGame(TestGame.TutorialDone);
         game.StartLevel();
-        for (int i = 0; i < 3; i++) CarveTooDeep(game);
+        for (int i = 0; i < 3; i++) game.CarveTooDeep();
 
         var shown = game.Run("show");
         Assert.Contains("state GameStateGameOver", shown);
@@ -113,7 +105,7 @@ public class PlayTests
     [Fact]
     public void TheFifthLevelIsABonusLevelWithItsObjectsTitleNumberAndScoreFactor()
     {
-        using var game = new TestGame(TestGame.TutorialDone.Insert(1, "\"PPKey_CurrentLevel\":{\"type\":\"int\",\"value\":3},"));
+        using var game = new TestGame(TestGame.AtLevel(3));
         game.StartLevel();
         game.CarveAll();
         game.Run("click ContinueButton", "frames 3");

@@ -7,16 +7,6 @@ using Xunit;
 
 public class PresentationTests
 {
-    static string AtLevel(int index) => "{\"PPKey_CurrentLevel\":{\"type\":\"int\",\"value\":" + index + "}," + TestGame.TutorialDone.Substring(1);
-
-
-    static void CarveTooDeep(TestGame game, int x)
-    {
-        game.Run($"press {x} 900", "frames 610");
-        for (int y = 900; y <= 1300; y += 10) game.Run($"move {x} {y}");
-        game.Run("release", "frames 30");
-    }
-
     static int Count(TestGame game, string line) => game.Log.Count(l => l == line);
 
     static void Near(Color expected, Color actual)
@@ -26,7 +16,6 @@ public class PresentationTests
         Assert.Equal(expected.b, actual.b, 2);
     }
 
-    static T Get<T>(string name) where T : Component => Scene.Find(name).GetComponent<T>();
 
     /// <summary>The palette as the scene shows it: every coloured part and each generated texture's ends.</summary>
     static void AssertShown(ColorData palette)
@@ -50,7 +39,7 @@ public class PresentationTests
     [Fact]
     public void J8_EachLevelShowsItsPaletteTheBonusLevelTheBonusPaletteALostLifeBlinksAndThePaletteButtonsReachTheAsset()
     {
-        using var game = new TestGame(AtLevel(3));
+        using var game = new TestGame(TestGame.AtLevel(3));
         var palettes = ColorDataManager.Instance;
         AssertShown(palettes.ColorDataSOList[3].ColorData);
 
@@ -59,7 +48,7 @@ public class PresentationTests
         Assert.Equal(4, game.Scene.GameplayManager.CurrentLevelIndex);
         AssertShown(palettes.ColorDataSOForBonusLevel.ColorData);
 
-        CarveTooDeep(game, 560);
+        game.CarveTooDeep();
         Assert.Equal(2, game.Scene.GameplayManager.CurrentLives);
         Assert.Contains("Material TargetBlink: _Color = RGBA(1.000, 0.000, 0.000, 1.000)", game.Log);
         Assert.Equal(Color.green, ColorRuntimeManager.Instance.BlinkingTargetCylinderMaterial.color);
@@ -117,7 +106,7 @@ public class PresentationTests
         game.Run("click PlayButton", "frames 3", "press 600 900", "frames 40", "release", "frames 60");
         Assert.Equal(2, Count(game, "Haptic: HeavyImpact"));
 
-        CarveTooDeep(game, 700);
+        game.CarveTooDeep(700);
         Assert.Equal(2, game.Scene.GameplayManager.CurrentLives);
         Assert.Equal(1, Count(game, "Haptic: Warning"));
         game.Run("press 700 330", "release");
@@ -127,6 +116,11 @@ public class PresentationTests
         game.CarveAll();
         Assert.Contains("state GameStateLevelWon", game.Run("show"));
         Assert.Equal(1, Count(game, "Haptic: LightImpact"));
+
+        // The second level played starts one carving pulse a stroke, not one per level set up.
+        game.Log.Clear();
+        game.Run("click ContinueButton", "frames 3", "press 600 900", "frames 5", "release", "frames 5");
+        Assert.Equal(1, Count(game, "HAPTICS - start carving vibration"));
         Assert.Empty(game.Errors);
     }
 
@@ -137,15 +131,15 @@ public class PresentationTests
         var shown = game.Run("frames 2", "show");
         foreach (var label in new[] { "MenuTitleLabel: Pottery", "PlayLabel: Play", "LanguageLabel: Language: English", "VersionLabel: Version 1.0", "VolumeText: 音量" })
             Assert.Contains(label, shown);
-        Assert.Equal("menu_logo_en", Get<Image>("MenuLogo").sprite.name);
+        Assert.Equal("menu_logo_en", TestGame.Get<Image>("MenuLogo").sprite.name);
 
         shown = game.Run("click NextLanguageButton", "show");
         foreach (var label in new[] { "MenuTitleLabel: Poterie", "PlayLabel: Jouer", "LanguageLabel: Langue : Français", "BrandLabel: Belvaren" })
             Assert.Contains(label, shown);
         Assert.Equal("fr", PlayerPrefs.GetString("language"));
-        Assert.Equal("menu_logo_fr", Get<Image>("MenuLogo").sprite.name);
-        Assert.Equal("LiberationSans SDF (fr)", Get<TextMeshProUGUI>("PlayLabel").font.name);
-        Assert.Equal("LiberationSans SDF (fr)", Get<TextMeshProUGUI>("BrandLabel").font.name);
+        Assert.Equal("menu_logo_fr", TestGame.Get<Image>("MenuLogo").sprite.name);
+        Assert.Equal("LiberationSans SDF (fr)", TestGame.Get<TextMeshProUGUI>("PlayLabel").font.name);
+        Assert.Equal("LiberationSans SDF (fr)", TestGame.Get<TextMeshProUGUI>("BrandLabel").font.name);
 
         shown = game.Run("click PlayButton", "frames 3", "click PauseButton", "show");
         foreach (var label in new[] { "PausedTitleLabel: Pause", "ResumeLabel: Reprendre", "PauseMenuLabel: Menu" })
@@ -154,12 +148,12 @@ public class PresentationTests
         shown = game.Run("click PauseMenuButton", "frames 2", "click PrevLanguageButton", "show");
         Assert.Contains("PlayLabel: Play", shown);
         Assert.Equal("en", PlayerPrefs.GetString("language"));
-        Assert.Equal("Paused", Get<Text>("PausedTitleLabel").text);
+        Assert.Equal("Paused", TestGame.Get<Text>("PausedTitleLabel").text);
 
         game.Run("key LeftArrow");
-        Assert.Equal("Bangers SDF", Get<TextMeshProUGUI>("FontTestLabel").font.name);
+        Assert.Equal("Bangers SDF", TestGame.Get<TextMeshProUGUI>("FontTestLabel").font.name);
         game.Run("key RightArrow", "key RightArrow");
-        Assert.Equal("Roboto SDF", Get<TextMeshProUGUI>("FontTestLabel").font.name);
+        Assert.Equal("Roboto SDF", TestGame.Get<TextMeshProUGUI>("FontTestLabel").font.name);
         Assert.Empty(game.Errors);
     }
 
@@ -238,7 +232,7 @@ public class PresentationTests
         Assert.Equal("UI_missing", localization.GetCurrentLanguageValueForKey("UI_missing", null, "x"));
         Assert.Contains(game.Errors, e => e.StartsWith("Value not found for language index 0 and key \"UI_missing\""));
 
-        var label = Get<LocalizationUITextAssign>("LanguageLabel");
+        var label = TestGame.Get<LocalizationUITextAssign>("LanguageLabel");
         label.SetupKeyAndLocalize("UI_score_format", new[] { "UI_language_name" });
         Assert.Equal("Score: UI_language_name", label.Text.text);
         label.SetupKeyAndLocalize("UI_score_format", null, true);

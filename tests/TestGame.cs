@@ -52,6 +52,20 @@ public sealed class TestGame : IDisposable
         Run("release", "frames 60");
     }
 
+    /// <summary>A deep stroke at screen x: held at one height past the grace time, then moved to fresh clay.</summary>
+    public void CarveTooDeep(int x = 560)
+    {
+        Run($"press {x} 900", "frames 610");
+        for (int y = 900; y <= 1300; y += 10) Run($"move {x} {y}");
+        Run("release", "frames 30");
+    }
+
+    public static T Get<T>(string name) where T : Component => Scene.Find(name).GetComponent<T>();
+
+    /// <summary>TutorialDone, saved at a level index and with a tap balance.</summary>
+    public static string AtLevel(int level, int tapBalance = 0) => TutorialDone.Insert(1,
+        $"\"PPKey_CurrentLevel\":{{\"type\":\"int\",\"value\":{level}}},\"PPKey_TapHalfDifference\":{{\"type\":\"int\",\"value\":{tapBalance}}},");
+
     /// <summary>Prefs of a player who has finished the tutorial and every tutorial step.</summary>
     public const string TutorialDone = "{\"PPKey_DidPlayTutorial\":{\"type\":\"int\",\"value\":1}," +
         "\"TutorialStep1\":{\"type\":\"int\",\"value\":1},\"TutorialStep3\":{\"type\":\"int\",\"value\":1}," +
