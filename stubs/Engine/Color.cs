@@ -60,35 +60,13 @@ namespace UnityEngine
 
     public static class ColorUtility
     {
-        static readonly string[] Names =
-        {
-            "red", "FF0000", "cyan", "00FFFF", "blue", "0000FF", "darkblue", "0000A0", "lightblue", "ADD8E6",
-            "purple", "800080", "yellow", "FFFF00", "lime", "00FF00", "fuchsia", "FF00FF", "white", "FFFFFF",
-            "silver", "C0C0C0", "grey", "808080", "black", "000000", "orange", "FFA500", "brown", "A52A2A",
-            "maroon", "800000", "green", "008000", "olive", "808000", "navy", "000080", "teal", "008080",
-            "aqua", "00FFFF", "magenta", "FF00FF",
-        };
-
-        // Accepts "#RGB", "#RRGGBB", "#RGBA", "#RRGGBBAA" (hex, any case) or one of the colour names
-        // above (any case, no '#'). Anything else returns false with color set to clear.
+        // Accepts "#RGB", "#RRGGBB", "#RGBA", "#RRGGBBAA" (hex, any case). Anything else returns false
+        // with color set to clear.
         public static bool TryParseHtmlString(string htmlString, out Color color)
         {
             color = new Color(0f, 0f, 0f, 0f);
-            if (string.IsNullOrEmpty(htmlString)) return false;
-            string hex;
-            if (htmlString[0] == '#')
-            {
-                hex = htmlString.Substring(1);
-            }
-            else
-            {
-                hex = null;
-                for (int i = 0; i < Names.Length; i += 2)
-                {
-                    if (string.Equals(Names[i], htmlString, StringComparison.OrdinalIgnoreCase)) { hex = Names[i + 1]; break; }
-                }
-                if (hex == null) return false;
-            }
+            if (string.IsNullOrEmpty(htmlString) || htmlString[0] != '#') return false;
+            string hex = htmlString.Substring(1);
 
             if (hex.Length == 3 || hex.Length == 4)
             {

@@ -101,7 +101,7 @@ namespace UnityEngine
 
         public GameObject gameObject => _go;
         public Transform transform => _go?.transform;
-        public override string name { get => _go?.name; set { if (_go != null) _go.name = value; } }
+        public override string name => _go?.name;
         public string tag { get => _go.tag; set => _go.tag = value; }
         public bool CompareTag(string t) => _go.tag == t;
         public T GetComponent<T>() => _go.GetComponent<T>();
@@ -646,7 +646,7 @@ namespace UnityEngine
         }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public static class Debug
     {
@@ -746,11 +746,10 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+    public enum ShadowCastingMode { }
 }
 
 namespace UnityEngine.Scripting.APIUpdating
 {
-    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Enum | AttributeTargets.Interface | AttributeTargets.Delegate)]
-    public sealed class MovedFromAttribute : Attribute { public MovedFromAttribute(string sourceNamespace) { } }
+    public sealed class MovedFromAttribute : Attribute { }
 }

@@ -8,7 +8,7 @@ namespace UnityEngine
     {
         int _mask;
 
-        public int value { get => _mask; set => _mask = value; }
+        public int value => _mask;
 
         public static implicit operator int(LayerMask mask) => mask._mask;
         public static implicit operator LayerMask(int intVal) { LayerMask m; m._mask = intVal; return m; }

@@ -102,7 +102,6 @@ namespace UnityEngine
                 Debug.Log("Native: listener set");
                 return;
             }
-            if (methodName != "receiveUnityMessage") { base.Received(methodName, args); return; }
             var message = (string)args[0];
             Debug.Log("Native: " + message);
             string cmd;

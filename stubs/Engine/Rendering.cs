@@ -126,7 +126,7 @@ namespace UnityEngine
     }
 
     public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
+    public enum TextureWrapMode { Clamp = 1 }
 
     public class Texture : Object
     {

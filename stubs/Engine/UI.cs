@@ -47,7 +47,7 @@ namespace UnityEngine.UI
     public class Button : Selectable
     {
         public class ButtonClickedEvent : UnityEvent { }
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
     }
 
     public class Toggle : Selectable
@@ -65,7 +65,7 @@ namespace UnityEngine.UI
     public class Slider : Selectable
     {
         public class SliderEvent : UnityEvent<float> { }
-        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+        public SliderEvent onValueChanged { get; } = new SliderEvent();
         float _min, _max = 1f, _value;
         // Changing a bound re-clamps the value, raising onValueChanged if that moves it.
         public float minValue { get => _min; set { if (_min == value) return; _min = value; Set(_value); } }
@@ -85,7 +85,7 @@ namespace UnityEngine.UI
     {
         public enum CharacterValidation { None, Integer, Alphanumeric }
         public class OnChangeEvent : UnityEvent<string> { }
-        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+        public OnChangeEvent onValueChanged { get; } = new OnChangeEvent();
         public CharacterValidation characterValidation { get; set; }
         string _text = "";
 

@@ -1,7 +1,6 @@
-// Plain stand-ins for outside Unity plug-ins the scripts use: Malee's ReorderableArray (a serializable list
-// wrapper), MoreMountains NiceVibrations (haptics, logged only) and PaperPlaneTools' RateBox (logged only).
+// Plain stand-ins for outside Unity plug-ins the scripts use: Malee's ReorderableArray (only the serializable
+// base type), MoreMountains NiceVibrations (haptics, logged only) and PaperPlaneTools' RateBox (logged only).
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Malee
@@ -9,7 +8,6 @@ namespace Malee
     [Serializable]
     public class ReorderableArray<T>
     {
-        public List<T> array = new List<T>();
     }
 }
 
