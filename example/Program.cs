@@ -11,6 +11,9 @@ public static class Program
         var input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
         string line;
         while (!host.Quit && (line = input.ReadLine()) != null)
-            host.Run(line);
+        {
+            try { host.Run(line); }
+            catch (Exception e) when (e is ArgumentException || e is FormatException) { Console.WriteLine(e.Message); }
+        }
     }
 }
