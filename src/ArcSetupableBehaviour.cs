@@ -106,7 +106,7 @@ public class ArcSetupableBehaviour : GameplaySetupableBehaviour
             float cylinderBottom = CylinderRootTransform.position.y;
             // With bottom 0, height 4 and scale 1, top is 4, and a normalized 0.5 maps to world y
             // 2.
-            float cylinder2Top = (cylinderBottom + CylinderFullHeight)  * GameplayManager.Instance.CurrentActiveScale;
+            float cylinder2Top = cylinderBottom + CylinderFullHeight * GameplayManager.Instance.CurrentActiveScale;
 
             position.y = Mathf.Lerp(cylinderBottom, cylinder2Top, position.y);
 

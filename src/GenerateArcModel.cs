@@ -47,9 +47,9 @@ public class GenerateArcModel : MonoBehaviour
         Vector3 LastPoint = center + radius * new Vector3(Mathf.Cos(currentAngle * Mathf.Deg2Rad), 0, Mathf.Sin(currentAngle * Mathf.Deg2Rad));
         for (int Idx = 0; Idx < numSegments; Idx++)
         {
-            // Angles always advance from startAngle by the absolute span, so an endAngle below
-            // startAngle still sweeps upwards.
-            currentAngle = startAngle + diffAngle * (Idx + 1) / numSegments;
+            // Angles advance from startAngle towards endAngle, so an endAngle below startAngle
+            // sweeps downwards.
+            currentAngle = startAngle + (endAngle - startAngle) * (Idx + 1) / numSegments;
             Vector3 CurrentPoint = center + radius * new Vector3(Mathf.Cos(currentAngle * Mathf.Deg2Rad), 0, Mathf.Sin(currentAngle * Mathf.Deg2Rad));
             Gizmos.DrawLine(LastPoint, CurrentPoint);
             LastPoint = CurrentPoint;
@@ -67,8 +67,8 @@ public class GenerateArcModel : MonoBehaviour
         List<Vector3> ArcVertices = new List<Vector3>(numSegments);
         for (int Idx = 0; Idx <= numSegments; Idx++)
         {
-            // With a zero span numSegments is 0, so this divides 0 by 0 and gives NaN vertices.
-            float currentAngle = startAngle + diffAngle * Idx / numSegments;
+            // With a zero span numSegments is 0, so the single point stays at startAngle.
+            float currentAngle = numSegments == 0 ? startAngle : startAngle + diffAngle * Idx / numSegments;
             Vector3 CurrentPoint = center + radius * new Vector3(Mathf.Cos(currentAngle * Mathf.Deg2Rad), 0, Mathf.Sin(currentAngle * Mathf.Deg2Rad));
             ArcVertices.Add(CurrentPoint);
         }

@@ -48,7 +48,7 @@ public class MeshController : MonoBehaviour
             _camera = GameplayManager.Instance.Camera;
         
         var transform1 = MeshDeform.transform;
-        _meshZPlane = new Plane(transform1.up, transform1.right, transform1.position);
+        _meshZPlane = new Plane(transform1.position + transform1.up, transform1.position + transform1.right, transform1.position);
     }
 
     public void ForceStopDeforming()

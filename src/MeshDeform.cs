@@ -105,7 +105,7 @@ public class MeshDeform : MonoBehaviour
 
     /// <summary>
     /// Covers an init request made before Awake set InitialMesh. The request is retried here
-    /// instead of being lost.
+    /// instead of being lost. A collider update that a disable stopped is started again.
     /// </summary>
     private void OnEnable()
     {
@@ -114,6 +114,9 @@ public class MeshDeform : MonoBehaviour
             Debug.Log("Inited mesh on enable", gameObject);
             CopyInitialMeshToMeshCopy();
         }
+
+        if (_isApplyingNewMeshCollider)
+            StartCoroutine(ApplyMeshColliderMesh());
     }
 
     private void Start()
@@ -143,7 +146,10 @@ public class MeshDeform : MonoBehaviour
             return;
         }
 
+        _shouldInitOnEnable = false;
         DidInit = true;
+        if (MeshCopy != null)
+            Destroy(MeshCopy);
         MeshCopy = new Mesh();
 
         // The direction per vertex is taken on the XZ plane only. ApplyDeformationFromRingVertices

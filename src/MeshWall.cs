@@ -191,7 +191,9 @@ public class MeshWall : MonoBehaviour
 
         updateMesh.RecalculateNormals();
 
-        // Assign the mesh to the MeshFilter component
+        // Assign the mesh to the MeshFilter component, destroying the one it replaces
+        if (Filter.sharedMesh != null)
+            Destroy(Filter.sharedMesh);
         Filter.mesh = updateMesh;
     }
 }

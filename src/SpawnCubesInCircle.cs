@@ -120,6 +120,7 @@ public class SpawnCubesInCircle : MonoBehaviour {
         for (int i = 0; i < CubeList.Count; i++) {
             CubeDestroy(CubeList[i]);
         }
+        CubeList.Clear();
     }
 
     private void CubeDestroy(GameObject go) {

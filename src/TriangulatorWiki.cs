@@ -38,7 +38,7 @@ public class TriangulatorWiki {
         int count = 2 * nv;
         for (int m = 0, v = nv - 1; nv > 2;) {
             if ((count--) <= 0)
-                return indices.ToArray();
+                break;
 
             int u = v;
             if (nv <= u)

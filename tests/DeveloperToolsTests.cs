@@ -312,6 +312,23 @@ public class DeveloperToolsTests
         for (int i = 0; i < t.Length; i += 3)
             covered += Mathf.Abs(Vector3.Cross(v[t[i + 1]] - v[t[i]], v[t[i + 2]] - v[t[i]]).z);
         Assert.Equal(Mathf.Abs(outline), covered, 2);
+
+        // The next setup's wall replaces this one, which is destroyed.
+        game.Run("click PauseButton", "click PauseMenuButton", "frames 1");
+        game.StartLevel();
+        Assert.True(mesh == null);
+        Assert.NotNull(TestGame.Get<MeshFilter>("Wall").sharedMesh);
+
+        // An outline closed by repeating its first point runs out of ears early and keeps the winding of a plain one.
+        Assert.Equal(Windings(new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(1, 1), new Vector2(0, 1) }).Distinct(),
+            Windings(new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(1, 1), new Vector2(0, 1), new Vector2(0, 0) }).Distinct());
+    }
+
+    static IEnumerable<float> Windings(Vector2[] p)
+    {
+        var t = new TriangulatorWiki(p).Triangulate();
+        for (int i = 0; i < t.Length; i += 3)
+            yield return Mathf.Sign(Vector3.Cross((Vector3)p[t[i + 1]] - p[t[i]], (Vector3)p[t[i + 2]] - p[t[i]]).z);
     }
 
     [Fact]

@@ -54,6 +54,25 @@ public class LevelRuleTests
     }
 
     [Fact]
+    public void AClayCopyAskedForBeforeAwakeIsMadeOnEnableOnlyOnce()
+    {
+        using var game = new TestGame(TestGame.TutorialDone);
+        var go = new GameObject("LateClay");
+        go.SetActive(false);
+        var filter = go.AddComponent<MeshFilter>();
+        filter.sharedMesh = TestGame.Get<MeshFilter>("Clay").sharedMesh;
+        var deform = go.AddComponent<MeshDeform>();
+        deform.MeshFilter = filter;
+        deform.CopyInitialMeshToMeshCopy();
+        go.SetActive(true);
+        var copy = deform.MeshCopy;
+        Assert.NotNull(copy);
+        go.SetActive(false);
+        go.SetActive(true);
+        Assert.Same(copy, deform.MeshCopy);
+    }
+
+    [Fact]
     public void CarvingTooDeepCostsALifeOnlyPastTheGraceTime()
     {
         using var game = new TestGame(TestGame.TutorialDone);

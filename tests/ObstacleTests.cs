@@ -142,6 +142,12 @@ public class ObstacleTests : IDisposable
             }
         }
         Assert.True(below && above);
+
+        // A raised cylinder lifts every arc by as much, whatever the scale.
+        game.Scene.GameplayManager.CurrentActiveScale = 0.8f;
+        var low = Heights(arcs, 20);
+        arcs.CylinderRootTransform.position += Vector3.up;
+        Assert.All(low.Zip(Heights(arcs, 20)), p => Assert.Equal(p.First + 1f, p.Second, 4));
     }
 
     [Fact]
