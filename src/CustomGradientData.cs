@@ -20,6 +20,9 @@ public class CustomGradientData : ScriptableObject
     [ContextMenu("Save Gradients As Texture")]
     public void SaveGradientsAsTexture()
     {
+        if (Gradients.Count == 0)
+            return;
+
         int tWidth = TextureWidth;
 
         if (ExportColorsRightFromTextures)
@@ -132,7 +135,8 @@ public class CustomGradientData : ScriptableObject
         int c = Gradients.Count;
         for (int index = 0; index < c; index++)
         {
-            if (CustomGradientUtilities.LowestGradientHue(Gradients[index]) > 0)
+            // Zero and above means the lower hue is at the start.
+            if (CustomGradientUtilities.LowestGradientHue(Gradients[index]) >= 0)
             {
                 CustomGradientUtilities.Reverse(Gradients[index]);
             }
@@ -145,7 +149,7 @@ public class CustomGradientData : ScriptableObject
         // Ascending by LowestGradientHue.
         Gradients.Sort((a, b) =>
        {
-           return CustomGradientUtilities.LowestGradientHue(a) < CustomGradientUtilities.LowestGradientHue(b) ? -1 : 1;
+           return CustomGradientUtilities.LowestGradientHue(a).CompareTo(CustomGradientUtilities.LowestGradientHue(b));
        });
     }
 
@@ -155,7 +159,7 @@ public class CustomGradientData : ScriptableObject
         Gradients.Sort((a, b) =>
         {
             // Same key as SortGradientsByLowestHue, in descending order.
-            return CustomGradientUtilities.LowestGradientHue(a) < CustomGradientUtilities.LowestGradientHue(b) ? 1 : -1;
+            return CustomGradientUtilities.LowestGradientHue(b).CompareTo(CustomGradientUtilities.LowestGradientHue(a));
         });
     }
 

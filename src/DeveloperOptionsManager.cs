@@ -219,6 +219,7 @@ public class DeveloperOptionsManager : MonoBehaviour {
 		// instead of on every change.
 		if ( RefreshColorsOnExit ) {
 			ColorRuntimeManager.Instance.RefreshBGColor();
+			ColorRuntimeManager.Instance.RefreshCylColor();
 		}
 
 	}

@@ -119,7 +119,7 @@ public class FloatingText : MonoBehaviour
 			yield return null;
 		}
 		// The last frame stops short of 1, so the exact end state is applied here.
-		SetColor(Gradient.Evaluate(1f));
+		SetColor(Gradient.Evaluate(ColorCurve.Evaluate(1f)));
 
 		scale = ScaleAmplitude * ScaleCurve.Evaluate(1f);
 		RectTransform.localScale = new Vector3(scale, scale, scale);

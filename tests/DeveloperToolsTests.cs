@@ -271,6 +271,15 @@ public class DeveloperToolsTests
         Assert.Equal(new[] { "E91E63", "1E3A8A", "43A047", "FF9800" }, data.Gradients.Select(StartHex));
         game.Run("menu CustomGradientData Reverse Gradients To Lower Hue");
         Assert.Equal(new[] { "7B1FA2", "00BCD4", "FDD835", "E53935" }, data.Gradients.Select(StartHex));
+
+        // Twenty-four gradients, each key shared by six, sort both ways.
+        data.Gradients.AddRange(Enumerable.Range(0, 20).Select(i => data.Gradients[i % 4].Clone()));
+        game.Run("menu CustomGradientData Sort Gradients By Highest Hue");
+        var hues = data.Gradients.Select(CustomGradientUtilities.LowestGradientHue).ToList();
+        Assert.Equal(hues.OrderByDescending(h => h), hues);
+        game.Run("menu CustomGradientData Sort Gradients By Lowest Hue");
+        hues = data.Gradients.Select(CustomGradientUtilities.LowestGradientHue).ToList();
+        Assert.Equal(hues.OrderBy(h => h), hues);
         FreshGradients();
     }
 
