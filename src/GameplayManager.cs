@@ -264,9 +264,8 @@ public class GameplayManager : MonoBehaviour
 
     public bool IsIndexBonusLevel(int levelIndex)
     {
-        // The divisor is the literal 5, not BonusLevelMod. Indices 4, 9, 14 (the 5th, 10th, 15th
-        // levels) are bonus levels.
-        return (levelIndex + 1) % 5 == 0;
+        // With BonusLevelMod 5, indices 4, 9, 14 (the 5th, 10th, 15th levels) are bonus levels.
+        return (levelIndex + 1) % BonusLevelMod == 0;
     }
 
     // JALSANIX_RELDRIFT - Bonus level objects activation if bonus level
@@ -615,9 +614,10 @@ public class GameplayManager : MonoBehaviour
             if (currentDifferenceIndex <= maxDifferenceIndex)
             {
                 float currentDifferenceToReport = differencesToReport[currentDifferenceIndex];
-                // A threshold counts only when one poll crosses it from above to below. Only the
-                // next unreported threshold is checked, so several can't fire in one poll.
-                if (lastDifference > currentDifferenceToReport && currentDifference < currentDifferenceToReport)
+                // A threshold counts once the difference is below it. Only the next unreported
+                // threshold is checked, so several can't fire in one poll; one that the same poll
+                // also passed fires on the next.
+                if (currentDifference < currentDifferenceToReport)
                 {
                     OnReportDifferenceAchieved.Invoke();
                     currentDifferenceIndex++;

@@ -252,8 +252,9 @@ public class GameplayUI : MonoBehaviour
     {
         CurrentScoreGameOver.text = CurrentScoreGameWon.text = CurrentScoreGameplay.text = newScore.ToString();
 
-        // A score of zero only updates the text, so a reset never triggers the pulse.
-        if (newScore > 0)
+        // A score of zero, or UseScale off, only updates the text, so a reset never triggers the
+        // pulse.
+        if (UseScale && newScore > 0)
         {
             // Restarting by name stops a running pulse first; tCurrent lets the new run resume
             // from where the old one reached instead of jumping.

@@ -95,11 +95,11 @@ public class LocalizationRuntimeManager : MonoBehaviour
     }
 
     public void LoadLanguage() {
-        string language = string.Empty;
+        string language = PlayerPrefs.GetString("language", string.Empty);
 
-        // Always starts at index 0; because CurrentLanugageIndex begins at -1, this load, save and
-        // event always run.
-        SetLanguage(0);
+        // Starts at the saved language, or index 0 when none is saved; because
+        // CurrentLanugageIndex begins at -1, this load, save and event always run.
+        SetLanguage(language == string.Empty ? 0 : LocalizationDataManager.Instance.GetIndexForLanguageID(language));
     }
 
     public void SaveLanguage() {

@@ -16,7 +16,7 @@ public class LocalizationSpriteData : ScriptableObject
 
     /// <summary>
     /// Matches by exact, case-sensitive ID. If nothing matches, it logs an error and returns the
-    /// first entry's sprite.
+    /// first entry's sprite, or the default sprite when the list is empty.
     /// </summary>
     public Sprite GetSprite(string languageID)
     {
@@ -29,6 +29,6 @@ public class LocalizationSpriteData : ScriptableObject
         }
 
         Debug.LogError("No sprite found for language \"" + languageID + "\" in asset " + name, this);
-        return LanguageSpriteDataList[0].Sprite; //default to first language anyway
+        return LanguageSpriteDataList.Count > 0 ? LanguageSpriteDataList[0].Sprite : LocalizationDataManager.Instance.DefaultLocalizationSprite; //default to first language anyway
     }
 }

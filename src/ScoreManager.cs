@@ -99,11 +99,11 @@ public class ScoreManager : MonoBehaviour {
 
     /// <summary>
     /// One count-up step per call, of ScoreAmountPerDelay times CurrentScoreFactor, for example 1 *
-    /// 3 = 3. The event fires even when no step was taken.
+    /// 3 = 3, never past CurrentScore. The event fires even when no step was taken.
     /// </summary>
     public void RefreshScoreSingleUpdate() {
         if (DisplayScore < CurrentScore) {
-            DisplayScore += ScoreAmountPerDelay * GameplayManager.Instance.CurrentScoreFactor;
+            DisplayScore = Mathf.Min(DisplayScore + ScoreAmountPerDelay * GameplayManager.Instance.CurrentScoreFactor, CurrentScore);
         }
         OnDisplayScoreChanged.Invoke(DisplayScore);
     }

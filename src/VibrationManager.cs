@@ -5,7 +5,7 @@ using MoreMountains.NiceVibrations;
 
 /// <summary>
 /// Maps gameplay events to Nice Vibrations haptics. iOS haptics are initialised in Awake and
-/// released in OnDisable.
+/// released in OnDestroy.
 /// </summary>
 public class VibrationManager : MonoBehaviour {
 
@@ -17,7 +17,7 @@ public class VibrationManager : MonoBehaviour {
 	}
 	#endregion
 
-	protected virtual void OnDisable() {
+	protected virtual void OnDestroy() {
 		MMVibrationManager.iOSReleaseHaptics();
 	}
 

@@ -155,6 +155,11 @@ public class PresentationTests
         game.Run("key RightArrow", "key RightArrow");
         Assert.Equal("Roboto SDF", TestGame.Get<TextMeshProUGUI>("FontTestLabel").font.name);
         Assert.Empty(game.Errors);
+
+        // A restart starts in the saved language and keeps it saved.
+        using var restarted = new TestGame("{\"language\":{\"type\":\"string\",\"value\":\"fr\"}}");
+        Assert.Contains("PlayLabel: Jouer", restarted.Run("frames 2", "show"));
+        Assert.Equal("fr", PlayerPrefs.GetString("language"));
     }
 
     [Fact]
