@@ -88,7 +88,7 @@ public class Host
             : new object[] { Resources.Load(objectName) }.Where(o => o != null);
         foreach (var target in targets)
             foreach (var method in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                if (method.GetCustomAttributes<UnityEngine.ContextMenu>().Any(m => m.menuItem == label))
+                if (method.GetCustomAttributes<ContextMenu>().Any(m => m.menuItem == label))
                 {
                     method.Invoke(target, null);
                     return;
