@@ -394,9 +394,9 @@ public class MeshDeform : MonoBehaviour
                         // minimum 0.2 and old radius 0.5 give a scale of 0.4.
                         if (v2.x * v2.x + v2.z * v2.z < minRadiusSqr + RadiusEpsilon)
                         {
-                            var scaleSqr = Mathf.Sqrt(minRadiusSqr / (initialVertexX * initialVertexX + initialVertexZ * initialVertexZ));
-                            v2.x = initialVertexX * scaleSqr;
-                            v2.z = initialVertexZ * scaleSqr;
+                            var scale = Mathf.Sqrt(minRadiusSqr / (initialVertexX * initialVertexX + initialVertexZ * initialVertexZ));
+                            v2.x = initialVertexX * scale;
+                            v2.z = initialVertexZ * scale;
 
                             if(minRadiusSqr <= 0) //safety check
                             {
@@ -554,8 +554,7 @@ public class MeshDeform : MonoBehaviour
         var ringIndicesCount = RingIndices.Count;
         for (int i = 0; i < ringIndicesCount; ++i)
         {
-            var ringV = _vertices[RingIndices[i][0]];
-            _reusedOnePerRingVertices[i] = ringV;
+            _reusedOnePerRingVertices[i] = _vertices[RingIndices[i][0]];
         }
 
         return _reusedOnePerRingVertices;
@@ -668,7 +667,6 @@ public class MeshDeform : MonoBehaviour
         float totalDistance = 0;
         int cachedVerticesCount = ringVerticesA.Length;
         int innerVertexCount = ringVerticesB.Length;
-        var cachedVerticesCountF = cachedVerticesCount;
         if (cachedVerticesCount != innerVertexCount)
         {
             Debug.LogError("MeshDeform: Different Ring Index Count at equality check");
@@ -679,7 +677,7 @@ public class MeshDeform : MonoBehaviour
             {
                 //we skip comparing the first vertex, that has magnet added later on usually
                 //we also skip the last two vertices, as magnets are placed there later, directly but at 0,0 position which would mess with MagnitudeDifference
-                if (i < 3 || i == cachedVerticesCountF - 3 || i == cachedVerticesCountF - 2)
+                if (i < 3 || i == cachedVerticesCount - 3 || i == cachedVerticesCount - 2)
                 {
                     continue;
                 }
