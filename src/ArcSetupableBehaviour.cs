@@ -106,9 +106,9 @@ public class ArcSetupableBehaviour : GameplaySetupableBehaviour
             float cylinderBottom = CylinderRootTransform.position.y;
             // With bottom 0, height 4 and scale 1, top is 4, and a normalized 0.5 maps to world y
             // 2.
-            float cylinder2Top = cylinderBottom + CylinderFullHeight * GameplayManager.Instance.CurrentActiveScale;
+            float cylinderTop = cylinderBottom + CylinderFullHeight * GameplayManager.Instance.CurrentActiveScale;
 
-            position.y = Mathf.Lerp(cylinderBottom, cylinder2Top, position.y);
+            position.y = Mathf.Lerp(cylinderBottom, cylinderTop, position.y);
 
             float sign = TapPositionTracker.Instance.CurrentTapHalfDifference >= 0 ? 1 : -1;
 
@@ -129,9 +129,9 @@ public class ArcSetupableBehaviour : GameplaySetupableBehaviour
 
             var newArcGO = Instantiate(ArcPrefab, position, rotation, this.transform);
             ArcInstanceList.Add(newArcGO);
-            ObjectRotatorPhysics pw = newArcGO.GetComponent<ObjectRotatorPhysics>();
+            ObjectRotatorPhysics rotator = newArcGO.GetComponent<ObjectRotatorPhysics>();
             // Spin direction follows the tap side: sign +1 gives negative speed.
-            pw.RotationSpeed = new Vector3(0, -sign * currentMode.RotationSpeed, 0);
+            rotator.RotationSpeed = new Vector3(0, -sign * currentMode.RotationSpeed, 0);
             // Generation waits one frame, so the new arc's Start has run before the angles are
             // set.
             StartCoroutine(GenerateAfterFrame(newArcGO, selectedAngleSpan));

@@ -47,8 +47,8 @@ public class MeshController : MonoBehaviour
         else
             _camera = GameplayManager.Instance.Camera;
         
-        var transform1 = MeshDeform.transform;
-        _meshZPlane = new Plane(transform1.position + transform1.up, transform1.position + transform1.right, transform1.position);
+        var meshTransform = MeshDeform.transform;
+        _meshZPlane = new Plane(meshTransform.position + meshTransform.up, meshTransform.position + meshTransform.right, meshTransform.position);
     }
 
     public void ForceStopDeforming()
@@ -125,7 +125,7 @@ public class MeshController : MonoBehaviour
                 
                 if (GameplayManager.Instance.CanUseDangerToolColoring && !TutorialManager.Instance.DidPassStep4)
                 {
-                    var backRaycast = Physics.SphereCast(ray, DeformEnterSphereCastRadius, out var hit2, 100f, ReferencePotLayerMask);
+                    var backRaycast = Physics.SphereCast(ray, DeformEnterSphereCastRadius, out var backHit, 100f, ReferencePotLayerMask);
                     if (backRaycast)
                     {
                         GameplayUI.Instance.TapHoldUI.SetColorToDanger();
@@ -151,10 +151,10 @@ public class MeshController : MonoBehaviour
                     Vector3 hitPoint;
                     // The thin cast gives the front hit point; if it misses, the point comes from
                     // where the ray meets the mesh's plane.
-                    var frontRaycast = Physics.SphereCast(ray, FrontSideDetectionSphereCastRadius, out var hit1, 100f, LayerMask);
+                    var frontRaycast = Physics.SphereCast(ray, FrontSideDetectionSphereCastRadius, out var frontHit, 100f, LayerMask);
                     if (frontRaycast)
                     {
-                        hitPoint = hit1.point;
+                        hitPoint = frontHit.point;
                     }
                     else
                     {
