@@ -179,13 +179,13 @@ public class GameplayManager : MonoBehaviour
 
         // The scale draw runs on its own seed so the global Random sequence is left as it was; the
         // state is restored after the draw.
-        Random.State lastState = UnityEngine.Random.state;
-        UnityEngine.Random.InitState(RandomSeedForScales);
+        Random.State lastState = Random.state;
+        Random.InitState(RandomSeedForScales);
 
         // The next seed is drawn from the current one, so repeated calls walk a repeatable chain
         // of scales for a given starting seed.
-        RandomSeedForScales = UnityEngine.Random.Range(0, int.MaxValue);
-        CurrentActiveScale = AcceptableScaleList[UnityEngine.Random.Range(0, AcceptableScaleList.Count)];
+        RandomSeedForScales = Random.Range(0, int.MaxValue);
+        CurrentActiveScale = AcceptableScaleList[Random.Range(0, AcceptableScaleList.Count)];
 
         for (int i = 0; i < TransformsToScaleList.Count; i++)
         {
@@ -198,7 +198,7 @@ public class GameplayManager : MonoBehaviour
             t.localScale = s;
         }
 
-        UnityEngine.Random.state = lastState;
+        Random.state = lastState;
     }
 
     public void LoseALife()
@@ -511,18 +511,16 @@ public class GameplayManager : MonoBehaviour
                     builder.Append(';');
                 }
             }
-            string theString = builder.ToString();
-            string _curveAsString = theString;
-            PlayerPrefs.SetString(PPKey_LevelCurve, _curveAsString);
+            PlayerPrefs.SetString(PPKey_LevelCurve, builder.ToString());
             PlayerPrefs.SetInt(PPKey_LevelIndexForCurve, CurrentLevelIndex);
         }
         else
         {
             // Parsing expects an even count of numbers. float.Parse uses the current culture, as
             // Append does when writing.
-            var _curveAsString = PlayerPrefs.GetString(PPKey_LevelCurve, string.Empty);
+            var curveAsString = PlayerPrefs.GetString(PPKey_LevelCurve, string.Empty);
             AnimationCurve curve = new AnimationCurve();
-            string[] split = _curveAsString.Split(';');
+            string[] split = curveAsString.Split(';');
             float[] vals = new float[split.Length];
             for (int i = 0; i < split.Length; i++)
             {
