@@ -73,7 +73,7 @@ public class AudioManager : MonoBehaviour
         while (true)
         {
             // Steps through the offsets in a loop. SemitoneOffsets must not be empty.
-            AudioSourceClayDeformationLoop.pitch = Mathf.Pow(SemitonePitchChange, (float)SemitoneOffsets[currentIndex]);
+            AudioSourceClayDeformationLoop.pitch = Mathf.Pow(SemitonePitchChange, SemitoneOffsets[currentIndex]);
             yield return wfs;
             currentIndex = (currentIndex + 1) % SemitoneOffsets.Count;
         }
@@ -155,7 +155,7 @@ public class AudioManager : MonoBehaviour
             if((curTime - MinAudioChangeTime) > LastAudioChangeTime)
             {
                 LastAudioChangeTime = curTime;
-                AudioSourceClayDeformationLoop.pitch = Mathf.Pow(SemitonePitchChange, (float)SemitoneOffsets[CurrentPitchIndex]);
+                AudioSourceClayDeformationLoop.pitch = Mathf.Pow(SemitonePitchChange, SemitoneOffsets[CurrentPitchIndex]);
                 CurrentPitchIndex = (CurrentPitchIndex + 1) % SemitoneOffsets.Count;
             }
         }

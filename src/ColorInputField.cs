@@ -67,7 +67,7 @@ public class ColorInputField : MonoBehaviour, ISelectHandler, IDeselectHandler
 
     private char MyValidate(string input, char charToValidate)
     {
-        int n = (int)charToValidate;
+        int n = charToValidate;
 
         if (input.Length > 6 || (n < 65 || n > 70) && (n < 97 || n > 102))
         {
