@@ -56,11 +56,11 @@ public class ColorDataManager : ScriptableObject
         Color[] pixels = new Color[GradientToTextureWidth * GradientToTextureHeight];
 
         // The top row samples time 1; with 512 rows, 511 / 511 = 1.
-        float wrap = GradientToTextureHeight - 1;
+        float lastRow = GradientToTextureHeight - 1;
 
         for (int pHeightIndex = 0; pHeightIndex < GradientToTextureHeight; pHeightIndex++)
         {
-            var rgb = g.Evaluate(pHeightIndex / wrap);
+            var rgb = g.Evaluate(pHeightIndex / lastRow);
 
             int index = pHeightIndex * GradientToTextureWidth;
 

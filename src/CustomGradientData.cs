@@ -29,8 +29,8 @@ public class CustomGradientData : ScriptableObject
         {
             // Reserves room for eight swatches, each a square plus leading padding; with 32 and 8
             // that adds 320 columns, giving 832.
-            int totalHeightSum = 8 * (TextureHeightPerGradient + TexturePaddingBetweenGradients);
-            tWidth += totalHeightSum;
+            int swatchAreaWidth = 8 * (TextureHeightPerGradient + TexturePaddingBetweenGradients);
+            tWidth += swatchAreaWidth;
         }
 
         // Padding sits only between strips; 3 gradients of 32 with padding 8 give 3 * 40 - 8 = 112
@@ -49,7 +49,7 @@ public class CustomGradientData : ScriptableObject
             int heightIndex = gIndex * (TextureHeightPerGradient + TexturePaddingBetweenGradients);
             // True for every gradient but the final one, so no padding is written past the top
             // strip.
-            bool last = gIndex < Gradients.Count - 1;
+            bool hasPaddingAbove = gIndex < Gradients.Count - 1;
 
             for (int widthIndex = 0; widthIndex < TextureWidth; widthIndex++)
             {
@@ -60,7 +60,7 @@ public class CustomGradientData : ScriptableObject
                     pixels[widthIndex + (heightIndex + gradientHeightIndex) * tWidth] = pixColor;
                 }
 
-                if (last)
+                if (hasPaddingAbove)
                 {
                     for (int paddingOffset = 0; paddingOffset < TexturePaddingBetweenGradients; paddingOffset++)
                     {

@@ -24,10 +24,10 @@ public class IntInputField : MonoBehaviour, ISelectHandler, IDeselectHandler
     public void OnDeselect(BaseEventData eventData)
     {
         // Invalid or out-of-range text is reverted on deselect to the last accepted number.
-        bool TextParsingSuccessful = Int32.TryParse(InputField.text, out int SelectedHex);
+        bool TextParsingSuccessful = Int32.TryParse(InputField.text, out int number);
         if (TextParsingSuccessful)
         {
-            if (SelectedHex < MinValue || SelectedHex > MaxValue)
+            if (number < MinValue || number > MaxValue)
             {
                 TextParsingSuccessful = false;
             }
@@ -85,11 +85,11 @@ public class IntInputField : MonoBehaviour, ISelectHandler, IDeselectHandler
     {
         try
         {
-            bool TextParsingSuccessful = Int32.TryParse(numberText, out int SelectedHex);
+            bool TextParsingSuccessful = Int32.TryParse(numberText, out int number);
 
             if (TextParsingSuccessful)
             {
-                if (SelectedHex < MinValue || SelectedHex > MaxValue)
+                if (number < MinValue || number > MaxValue)
                 {
                     TextParsingSuccessful = false;
                 }
@@ -99,7 +99,7 @@ public class IntInputField : MonoBehaviour, ISelectHandler, IDeselectHandler
             // raised. Anything else turns the background red and keeps the previous number.
             if (TextParsingSuccessful)
             {
-                SetCurrentNumberInternal(SelectedHex);
+                SetCurrentNumberInternal(number);
             }
             else
             {
