@@ -64,7 +64,7 @@ public class BelvarenDalmevanAdsManager : MonoBehaviour {
 		OnRewardVideoCompletedEvent.Invoke( true );
 
 		if ( GameLogic.Instance.CurrentState is GameStateGameOver ) {
-			( GameLogic.Instance.GetState<GameStateSetup>() as GameStateSetup ).DoResetLevelKeepScore();
+			GameLogic.Instance.GetState<GameStateSetup>().DoResetLevelKeepScore();
 		}
 		else {
 			Debug.LogError( "EXO - OnRewardVideo Callback - Game not in state GameStateGameOver" );
@@ -105,7 +105,7 @@ public class BelvarenDalmevanAdsManager : MonoBehaviour {
 		// otherwise it goes straight to setup.
 		if ( oldState is GameStateGameOver && newState is GameStatePostOver ) {
 			if ( !GameplayManager.Instance.IsPlayingTutorial ) {
-				if ( ( GameLogic.Instance.GetState<GameStateSetup>() as GameStateSetup ).ShouldShowInterstitial ) {
+				if ( GameLogic.Instance.GetState<GameStateSetup>().ShouldShowInterstitial ) {
 					ShowInterstitial();
 				}
 				else {
@@ -124,7 +124,7 @@ public class BelvarenDalmevanAdsManager : MonoBehaviour {
 	/// GameOver to PostOver transition.
 	/// </summary>
 	public void SetShowInterstitialAndGoToPostOver() {
-		( GameLogic.Instance.GetState<GameStateSetup>() as GameStateSetup ).ShouldShowInterstitial = true;
+		GameLogic.Instance.GetState<GameStateSetup>().ShouldShowInterstitial = true;
 		GameLogic.Instance.ChangeState<GameStatePostOver>();
 	}
 

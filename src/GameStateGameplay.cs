@@ -33,13 +33,13 @@ public class GameStateGameplay : StateAsStateMachine
     [ContextMenu("GoToExecuting")]
     public void GoToExecuting()
     {
-        (GameLogic.Instance.GetState<GameStateGameplay>() as StateAsStateMachine).MySubStateMachine.ChangeState<GameplaySubStateExecuting>();
+        GameLogic.Instance.GetState<GameStateGameplay>().MySubStateMachine.ChangeState<GameplaySubStateExecuting>();
     }
     [ContextMenu("GoToWaitingForInput")]
 
     public void GoToWaitingForInput()
     {
-        (GameLogic.Instance.GetState<GameStateGameplay>() as StateAsStateMachine).MySubStateMachine.ChangeState<GameplaySubStateWaitingForInput>();
+        GameLogic.Instance.GetState<GameStateGameplay>().MySubStateMachine.ChangeState<GameplaySubStateWaitingForInput>();
     }
 
     [ContextMenu("GoToLevelWon")]

@@ -189,7 +189,7 @@ public class GameplayUI : MonoBehaviour
         // with 4 keys the indices run 0,1,2,3,0; an empty list throws here.
         CurrentFloatingTextValueIndex = (CurrentFloatingTextValueIndex + 1) % FloatingTextValues.Count;
 
-        return LocalizationRuntimeManager.Instance.GetCurrentLanguageValueForKey(FloatingTextValues[currentIndex], this as Object);
+        return LocalizationRuntimeManager.Instance.GetCurrentLanguageValueForKey(FloatingTextValues[currentIndex], this);
     }
     #endregion
 
@@ -407,7 +407,7 @@ public class GameplayUI : MonoBehaviour
     {
         if (!GameplayManager.Instance.IsPlayingTutorial)
         {
-            SpawnFloatingText(LocalizationRuntimeManager.Instance.GetCurrentLanguageValueForKey(FloatingTextValuePerfect, this as Object), FloatingTextScreenMiddleRoot);
+            SpawnFloatingText(LocalizationRuntimeManager.Instance.GetCurrentLanguageValueForKey(FloatingTextValuePerfect, this), FloatingTextScreenMiddleRoot);
         }
     }
 
@@ -460,7 +460,7 @@ public class GameplayUI : MonoBehaviour
     {
         if (GameplayManager.Instance.IsBonusLevel)
         {
-            LevelPrefixText.text = LevelPrefixTextGameOver.text = LocalizationRuntimeManager.Instance.GetCurrentLanguageValueForKey(PrefixTextBonusLevelKey, this as Object);
+            LevelPrefixText.text = LevelPrefixTextGameOver.text = LocalizationRuntimeManager.Instance.GetCurrentLanguageValueForKey(PrefixTextBonusLevelKey, this);
 
             // Bonus levels show a count of bonus levels, e.g. with BonusLevelMod 5 the index 9
             // displays as 2, using integer division.
@@ -468,7 +468,7 @@ public class GameplayUI : MonoBehaviour
         }
         else
         {
-            LevelPrefixText.text = LevelPrefixTextGameOver.text = LocalizationRuntimeManager.Instance.GetCurrentLanguageValueForKey(PrefixTextLevelKey, this as Object);
+            LevelPrefixText.text = LevelPrefixTextGameOver.text = LocalizationRuntimeManager.Instance.GetCurrentLanguageValueForKey(PrefixTextLevelKey, this);
             // Levels are zero-based internally, so index 0 displays as 1.
             LevelText.text = LevelTextGameOver.text = (level + 1).ToString();
         }
