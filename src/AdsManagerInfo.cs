@@ -56,14 +56,14 @@ public class AdsManagerInfo:MonoBehaviour
             Debug.Log("==================="+resultStr);
             // The body is a JSON string that itself contains JSON. Newtonsoft unwraps the outer
             // string, then LitJson parses the inner object.
-            var jsonObj = LitJson.JsonMapper.ToObject((string)JsonConvert.DeserializeObject(resultStr));
+            var jsonObj = JsonMapper.ToObject((string)JsonConvert.DeserializeObject(resultStr));
             // status arrives as a string, so it is cast to string before the numeric compare.
             if (jsonObj.ContainsKey("status") && Convert.ToInt32((string)jsonObj["status"]) == 1)
             {
                 Const.adShow = true;
                 if (jsonObj.ContainsKey("data"))
                 {
-                    var data = LitJson.JsonMapper.ToObject(jsonObj["data"].ToJson());
+                    var data = JsonMapper.ToObject(jsonObj["data"].ToJson());
 
                     // Each switch entry is read only when present. An absent key leaves the
                     // matching Const flag at its previous value.
