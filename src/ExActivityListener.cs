@@ -11,9 +11,9 @@ public class ExActivityListener : AndroidJavaProxy
     /// The method name must match the Java interface method. The call is forwarded to the instance
     /// set in AdsManagerInfo.Awake.
     /// </summary>
-    public void sendToUnity(string ss)
+    public void sendToUnity(string message)
     {
-        Debug.Log("==============" + ss);
-        AdsManagerInfo.Instance.ReceiveJavaMessage(ss);
+        Debug.Log("==============" + message);
+        AdsManagerInfo.Instance.ReceiveJavaMessage(message);
     }
 }
