@@ -45,9 +45,9 @@ public class AdsManagerInfo:MonoBehaviour
     public IEnumerator RequestServer()
     {
         WWWForm form = new WWWForm();
-        form.AddField("gameid", 1043);
-        form.AddField("platid", 1117);
-        form.AddField("versionnumber", 1100);
+        form.AddField("gameid", Const.GAME_ID);
+        form.AddField("platid", Const.PLAT_ID);
+        form.AddField("versionnumber", Const.VERSION_CODE);
         WWW www = new WWW("https://game.example/s/SwitchingState.aspx", form);
         yield return www;
         if (string.IsNullOrEmpty(www.error))
@@ -112,7 +112,7 @@ public class AdsManagerInfo:MonoBehaviour
         {
             hasInit = true;
             Dictionary<string, string> mes = new Dictionary<string, string>();
-            mes.Add("cmd", 2.ToString());
+            mes.Add("cmd", Const.NATIVE_CMD_INIT_AD.ToString());
             mes.Add("exit", Const.forceToExit? "1": "0");
             sendToNative(mes);
         }
@@ -145,7 +145,7 @@ public class AdsManagerInfo:MonoBehaviour
         // fire, even when it is a banner call.
         onRewardedSuccessful = onSuccessful;
         Dictionary<string, string> mes = new Dictionary<string, string>();
-        mes.Add("cmd", 6.ToString());
+        mes.Add("cmd", Const.CMD_SHOW_VIEDO.ToString());
         sendToNative(mes);
     }
 
@@ -153,7 +153,7 @@ public class AdsManagerInfo:MonoBehaviour
     {
         onRewardedSuccessful = onSuccessful;
         Dictionary<string, string> mes = new Dictionary<string, string>();
-        mes.Add("cmd", 7.ToString());
+        mes.Add("cmd", Const.CMD_SHOW_INTERSTITIAL.ToString());
         sendToNative(mes);
     }
 
@@ -161,7 +161,7 @@ public class AdsManagerInfo:MonoBehaviour
     {
         onRewardedSuccessful = onSuccessful;
         Dictionary<string, string> mes = new Dictionary<string, string>();
-        mes.Add("cmd", 10.ToString());
+        mes.Add("cmd", Const.CMD_SHOW_BANNER.ToString());
         sendToNative(mes);
     }
 
@@ -169,7 +169,7 @@ public class AdsManagerInfo:MonoBehaviour
     {
         onRewardedSuccessful = onSuccessful;
         Dictionary<string, string> mes = new Dictionary<string, string>();
-        mes.Add("cmd", 11.ToString());
+        mes.Add("cmd", Const.CMD_HIDE_BANNER.ToString());
         sendToNative(mes);
     }
 
@@ -188,10 +188,10 @@ public class AdsManagerInfo:MonoBehaviour
             string cmd = "";
             if (dic.TryGetValue("cmd", out cmd))
             {
-                if (cmd ==6.ToString())
+                if (cmd ==Const.CMD_SHOW_VIEDO.ToString())
                 {
                     Dictionary<string, string> data = new Dictionary<string, string>();
-                    data.Add("cmd", 8.ToString());
+                    data.Add("cmd", Const.CMD_CLOSE_VIEDO.ToString());
                     data.Add("flag", "1");
                     ReceiveJavaMessage(JsonConvert.SerializeObject(data));
                 }
@@ -226,7 +226,7 @@ public class AdsManagerInfo:MonoBehaviour
                 case 1:
                     break;
                 //视频广告状态回调
-                case 8:
+                case Const.CMD_CLOSE_VIEDO:
                     string value = null;
                     mesDic.TryGetValue("flag", out value);
                     // Only the flag value "1" counts as success. Any other value, or a missing
@@ -237,7 +237,7 @@ public class AdsManagerInfo:MonoBehaviour
                     }
                     break;
                 //视频广告状态回调
-                case 9:
+                case Const.CMD_CLOSE_INTERSTITIAL:
                     string value2 = null;
                     mesDic.TryGetValue("flag", out value2);
                     if (value2 == "1")
