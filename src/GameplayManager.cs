@@ -164,7 +164,7 @@ public class GameplayManager : MonoBehaviour
         }
     }
 
-    [ContextMenu("Test Set UnityEngine.Random Scale")]
+    [ContextMenu("Test Set Random Scale")]
     public void SetRandomScale()
     {
         // Base Y scales are captured once, on the first call, so each new scale multiplies the
@@ -605,7 +605,6 @@ public class GameplayManager : MonoBehaviour
             deformingModelSize = DebugDeformingModelSize = ModifyingMeshController.GetSurfaceAreaSize();
 
             yield return wfs;
-            float lastDifference = currentDifference;
             currentDifference = ModifyingMeshController.MeshDeform.EqualityCheck(targetRingVertices, false);
 
             // JALSANIX_RELDRIFT - Difference report

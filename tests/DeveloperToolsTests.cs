@@ -90,7 +90,7 @@ public class DeveloperToolsTests
         FreshGradients();
         game.StartLevel();
         var output = game.Run("menu GameStateGameplay GoToExecuting", "menu GameStateGameplay GoToWaitingForInput",
-            "menu GameplayManager Test Set UnityEngine.Random Scale", "menu GameplayManager Debug Set New Lives",
+            "menu GameplayManager Test Set Random Scale", "menu GameplayManager Debug Set New Lives",
             "menu ColorRuntimeManager Start Blinking", "menu GameplayUI Reset Floaing Text Keys", "menu TapPositionTracker ClearPP",
             "menu BelvarenDalmevanAdsManager Test Show Rate Box", "menu DeveloperOptionsManager Activate",
             "menu DeveloperOptionsManager SetSculptMode", "menu DeveloperOptionsManager Deactivate",
